@@ -1,0 +1,7 @@
+namespace RaltaRix
+{
+    public interface IDatasetProvider<T>
+    {
+        (string, T)[] datasets { get; }
+    }
+}

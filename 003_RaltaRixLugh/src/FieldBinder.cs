@@ -1,0 +1,33 @@
+using UnityEngine;
+
+namespace RaltaRix.Lugh 
+{
+  public class FieldBinder : MonoBehaviour
+  {
+    [SerializeField]
+    private IFieldProxy _field;
+    public IField field => _field.value;
+    public DataBinding binding;
+    
+    DataPoint dataPoint { get; set; }
+
+
+    void OnEnable()
+    {
+      if (field != null)
+      {
+        dataPoint = FieldMapExplorer.Build(field);
+        // The field takes the bound value before it is linked, so it does not wait for the first
+        // signal.
+        dataPoint.Set(binding.point);
+        DataBinder.I.Bind(binding, dataPoint);
+      }
+    }
+
+    void OnDisable()
+    {
+      // Throws if OnEnable found no field, because dataPoint is then invalid.
+      DataBinder.I.Free(dataPoint);
+    }
+  }
+}

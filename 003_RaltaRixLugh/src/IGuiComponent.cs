@@ -1,0 +1,8 @@
+namespace RaltaRix.Lugh {
+	public interface IGuiComponent {
+		/// <summary>
+		/// Separate from construction, so setup can run once references exist.
+		/// </summary>
+		void Init();
+	}
+}
