@@ -7,7 +7,7 @@ namespace RaltaRix
     /// Catalog of Unity assets kept in a serialized list and exposed through both the untyped and
     /// typed asset-list interfaces.
     /// </summary>
-    public class BaseAssetCatalog<T> : ScriptableObject, IAssetList<T> where T: Object
+    public class BaseAssetCatalog<T> : ScriptableObject, IAssetList, IAssetList<T> where T: Object
     {
         [System.Serializable]
         public class AssetList : SubAssetsList<T> { }

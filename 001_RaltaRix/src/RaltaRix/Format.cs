@@ -13,6 +13,6 @@ namespace RaltaRix
     [Flags]
     public enum FormatOps
     {
-        UP_SPACE = 0b0001, NO_SPACE = 0b0010, NO_CRLN = 0b0100,
+        NONE = 0, UP_SPACE = 0b0001, NO_SPACE = 0b0010, NO_CRLN = 0b0100,
     }
 }

@@ -203,6 +203,7 @@ namespace RaltaRix
     public bool this[UnityEngine.Object asset]
         {
             get { return ((IEnumerable<UnityEngine.Object>)selection).Contains(asset); }
+            set { this[asset as TAsset] = value; }
         }
         
         /// <summary>

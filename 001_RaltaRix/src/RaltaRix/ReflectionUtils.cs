@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Profiling;
 
 
 namespace RaltaRix
@@ -241,7 +240,7 @@ namespace RaltaRix
         {
             switch (pattern)
             {
-                case TypeMaps.UNITY_METHOD:
+                case TypeMaps.UNITY:
                     return BuildTypeMap(type, UnitySerializationFilter);
                 default:
                     return BuildTypeMap(type, _ => true);

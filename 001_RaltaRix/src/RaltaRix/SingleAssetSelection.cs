@@ -141,6 +141,7 @@ namespace RaltaRix
 			{
 				return this.selection == asset;
 			}
+			set { this[asset as TAsset] = value; }
 		}
 
 		/// <summary>
