@@ -64,9 +64,13 @@ namespace RaltaRix
             if (divCount <= 0)
                 return Mathf.Clamp(x, min, max);
 
+            // A single snap point is the start of the range.
+            if (divCount == 1)
+                return min;
+
             x = Remap01(x, min, max);
-            // divCount counts snap points including both ends, so divCount 1 divides by zero.
-            // Example: 0..10 with 3 points snaps 6 to 5.
+            // divCount counts snap points including both ends. Example: 0..10 with 3 points snaps
+            // 6 to 5.
             return Remap(Mathf.Round(x * (divCount - 1)) / (divCount - 1), 0f, 1f, min, max);
         }
 
@@ -205,6 +209,6 @@ namespace RaltaRix
         public static int Repeat(int i, int length)
             => Modulo(i, length);
         public static int LinearRoundToInt(float value)
-            => (int)(value + 0.5f); // Linear-to-linear rounding method, faster than doing Mathf.RoundToInt
+            => (int)Mathf.Floor(value + 0.5f); // Linear-to-linear rounding method, faster than doing Mathf.RoundToInt
     }
 }

@@ -12,7 +12,7 @@ namespace RaltaRix
     {
         public readonly struct Handle : ILockHandle
         {
-            private readonly MultiLock multiLock;
+            internal readonly MultiLock multiLock;
             public uint identifier { get; }
 
             public Handle(MultiLock multiLock, uint identifier)
@@ -78,12 +78,12 @@ namespace RaltaRix
         public bool locked => locks.Count > 0;
 
         /// <summary>
-        /// Returns the same handle while it is still registered; otherwise it hands out a new
-        /// unnamed handle with a new identifier.
+        /// Returns the same handle while it is still registered with this lock; otherwise it hands
+        /// out a new unnamed handle with a new identifier.
         /// </summary>
         public Handle Reacquire(Handle existing)
         {
-            return existing.isValid ? existing : GetLock();
+            return existing.multiLock == this && existing.isValid ? existing : GetLock();
         }
 
         public Handle GetLock(bool startState = false)
@@ -171,6 +171,13 @@ namespace RaltaRix
             if (!handles.Contains(identifier)) return;
 
             handles.Remove(identifier);
+            // A released named handle frees its name, so the next GetLock(name) makes a new one.
+            foreach (var pair in named)
+            {
+                if (pair.Value != identifier) continue;
+                named.Remove(pair.Key);
+                break;
+            }
 
             if (!locks.Contains(identifier)) return;
 

@@ -156,7 +156,7 @@ namespace RaltaRix
         {
             return new Pivot(
                 position,
-                rotation * Quaternion.AngleAxis(180, rotation * Vector3.up)
+                rotation * Quaternion.AngleAxis(180, Vector3.up)
             );
         }
 

@@ -40,12 +40,13 @@ namespace RaltaRix
             // Centering first gives the default for axes no branch below overrides.
             rect.center = frame.center;
 
-            // Bottom alignments set yMax, which assumes y grows downward, as in GUI coordinates.
+            // Bottom alignments move the rect to the frame's yMax, which assumes y grows downward, as
+            // in GUI coordinates.
             if (alignment == SpriteAlignment.BottomCenter ||
                 alignment == SpriteAlignment.BottomLeft   ||
                 alignment == SpriteAlignment.BottomRight
 
-            ) rect.yMax = frame.yMax;
+            ) rect.y = frame.yMax - rect.height;
 
             if (alignment == SpriteAlignment.TopCenter    ||
                 alignment == SpriteAlignment.TopLeft      ||
@@ -60,7 +61,7 @@ namespace RaltaRix
             if (alignment == SpriteAlignment.RightCenter ||
                 alignment == SpriteAlignment.TopRight    ||
                 alignment == SpriteAlignment.BottomRight
-            ) rect.xMax = frame.xMax;
+            ) rect.x = frame.xMax - rect.width;
             
             // The extra offset is applied after alignment so it shifts the final spot.
             return rect.Offset(iconOffset.x, iconOffset.y);

@@ -268,8 +268,8 @@ namespace RaltaRix
         public static IList CreateGenericList(Type inner)
             => (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(inner));
 
-        public static IList CreateGenericDict(Type innerKey, Type innerValue)
-            => (IList)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(innerKey, innerValue));
+        public static IDictionary CreateGenericDict(Type innerKey, Type innerValue)
+            => (IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(innerKey, innerValue));
 
     #endregion
     #region Runtime Utils
@@ -311,8 +311,8 @@ namespace RaltaRix
         private static readonly List<FieldInfo> fieldBuffer = new();
         private static readonly List<PropertyInfo> propertyBuffer = new();
 
-        private static readonly Dictionary<Type, List<FieldInfo>> fieldCache = new();
-        private static readonly Dictionary<Type, List<PropertyInfo>> propertyCache = new();
+        private static readonly Dictionary<(Type, BindingFlags), List<FieldInfo>> fieldCache = new();
+        private static readonly Dictionary<(Type, BindingFlags), List<PropertyInfo>> propertyCache = new();
 
         public static MemberInfo GetInheritedMember(this Type type, string fieldName, MemberTypes types, BindingFlags bindingFlags)
         {
@@ -330,7 +330,7 @@ namespace RaltaRix
         {
             // The cache is keyed by type only, so a later call with other binding flags gets the
             // first cached list.
-            if(fieldCache.TryGetValue(type, out var start))
+            if(fieldCache.TryGetValue((type, bindingFlags), out var start))
                 return start;
 
             // The shared buffer makes this method unsafe to call from several threads at once.
@@ -338,7 +338,7 @@ namespace RaltaRix
             // Note that GetFields(DeclaredOnly) does not return fields from parents.
             for (var it = type; it != null; it = it.BaseType)
             {
-                var f = it.GetFields(bindingFlags);
+                var f = it.GetFields(bindingFlags | BindingFlags.DeclaredOnly);
                 fieldBuffer.AddRange(f);
             }
             // A copy is taken so the cached list is not changed when the buffer is next cleared.
@@ -347,27 +347,27 @@ namespace RaltaRix
             // With cache true a type already cached never reaches here, so Add cannot hit a
             // duplicate key.
             if(cache)
-                fieldCache.Add(type, q);
+                fieldCache.Add((type, bindingFlags), q);
             
             return q;
         }
 
         public static IReadOnlyList<PropertyInfo> GetAllProperties(this Type type, BindingFlags bindingFlags, bool cache = true)
         {
-            if(propertyCache.TryGetValue(type, out var start))
+            if(propertyCache.TryGetValue((type, bindingFlags), out var start))
                 return start;
             
             propertyBuffer.Clear();
             // Note that GetProperties(DeclaredOnly) does not return properties from parents.
             for (var it = type; it != null; it = it.BaseType)
             {
-                var f = it.GetProperties(bindingFlags);
+                var f = it.GetProperties(bindingFlags | BindingFlags.DeclaredOnly);
                 propertyBuffer.AddRange(f);
             }
             var q = propertyBuffer.ToList();
             
             if(cache)
-                propertyCache.Add(type, q);
+                propertyCache.Add((type, bindingFlags), q);
             
             return q;
         }

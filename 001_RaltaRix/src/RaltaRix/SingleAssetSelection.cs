@@ -65,7 +65,7 @@ namespace RaltaRix
 		/// <summary>
 		/// Returns string of first selected asset name, enclosed in brackets.
 		/// </summary>
-		public override string ToString() => $"[{selection.name}]";
+		public override string ToString() => $"[{(selection != null ? selection.name : "")}]";
 
 		public IAssetList<TAsset> catalog { get { return _catalog.value; } set { SetCatalog(value); } }
 		

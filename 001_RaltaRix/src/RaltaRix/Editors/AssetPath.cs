@@ -134,8 +134,8 @@ namespace RaltaRix.Editors {
         
         public void ToParent() {
             // Goes through the absolute system path and converts back, which is why FromSystemPath
-            // strips the root again.
-            FromSystemPath(Directory.GetParent(ToSystemPath()).FullName);
+            // strips the root again. The trailing slash keeps the parent a directory.
+            FromSystemPath(Directory.GetParent(ToSystemPath().TrimEnd('/')).FullName + "/");
         }
     }
 }
