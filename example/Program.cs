@@ -6,10 +6,12 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
-static class Program
+static partial class Program
 {
     static readonly Dictionary<string, GameObject> objects = new();
     static readonly Dictionary<string, Action<string[]>> commands = new();
+    /// Runs after each command: prints what changed in the parts' state.
+    static event Action afterCommand;
 
     static GameObject Make(string name, Transform parent = null, params Type[] components)
     {
@@ -22,22 +24,38 @@ static class Program
     static GameObject Named(string name)
         => objects.TryGetValue(name, out var go) && go != null ? go : throw new ArgumentException($"no object named '{name}'");
 
+    static Component ComponentOf(string name, string type)
+        => Named(name).GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == type) ?? throw new ArgumentException($"{name} has no {type}");
+
     static void BuildScene()
     {
         // 001: the expression evaluator's test component.
         Make("Test").AddComponent<Test>();
+        BuildCloth();
     }
 
     static void Main()
     {
         BuildScene();
         commands["frame"] = a => EngineHost.Frames(a.Length > 0 ? int.Parse(a[0]) : 1);
+        commands["active"] = a => Named(a[0]).SetActive(a[1] == "on");
+        commands["set"] = a => EngineHost.Set(ComponentOf(a[0], a[1]), a[2], string.Join(" ", a.Skip(3)));
+        commands["call"] = a =>
+        {
+            var component = ComponentOf(a[0], a[1]);
+            var method = component.GetType().GetMethods().FirstOrDefault(m => m.Name == a[2] && m.GetParameters().Length == a.Length - 3)
+                ?? throw new ArgumentException($"{a[1]} has no public method {a[2]} taking {a.Length - 3} argument(s)");
+            var args = method.GetParameters().Select((p, i) => EngineHost.Convert(a[3 + i], p.ParameterType)).ToArray();
+            var result = method.Invoke(component, args);
+            if (method.ReturnType != typeof(void)) Console.WriteLine($"{a[2]} returned {result}");
+        };
         commands["menu"] = a =>
         {
             if (!EngineHost.ContextMenu(Named(a[0]), string.Join(" ", a.Skip(1))))
                 Console.WriteLine($"{a[0]} has no menu item '{string.Join(" ", a.Skip(1))}'");
         };
         Console.WriteLine("commands: " + string.Join(", ", commands.Keys.Append("quit")));
+        afterCommand?.Invoke();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -53,10 +71,11 @@ static class Program
             try
             {
                 command(parts.Skip(1).ToArray());
+                afterCommand?.Invoke();
             }
-            catch (Exception e) when (e is ArgumentException or FormatException or IndexOutOfRangeException or MissingMemberException)
+            catch (Exception e)
             {
-                Console.WriteLine("error: " + e.Message);
+                Console.WriteLine("error: " + (e is System.Reflection.TargetInvocationException ? e.InnerException : e).Message);
             }
         }
     }
