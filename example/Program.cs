@@ -32,12 +32,21 @@ static partial class Program
         // 001: the expression evaluator's test component.
         Make("Test").AddComponent<Test>();
         BuildCloth();
+        BuildWater();
     }
 
     static void Main()
     {
         BuildScene();
-        commands["frame"] = a => EngineHost.Frames(a.Length > 0 ? int.Parse(a[0]) : 1);
+        commands["frame"] = a =>
+        {
+            var dt = a.Length > 1 ? float.Parse(a[1], CultureInfo.InvariantCulture) : 1f / 60f;
+            for (var i = 0; i < (a.Length > 0 ? int.Parse(a[0]) : 1); i++)
+            {
+                EngineHost.Frame(dt);
+                afterFrame?.Invoke();
+            }
+        };
         commands["active"] = a => Named(a[0]).SetActive(a[1] == "on");
         commands["set"] = a => EngineHost.Set(ComponentOf(a[0], a[1]), a[2], string.Join(" ", a.Skip(3)));
         commands["call"] = a =>

@@ -762,10 +762,19 @@ namespace ValbeBex.Crest.ShallowWater
 
         public void ResetSimulation()
         {
-            // Release frees the GPU memory and Allocate recreates it. The flag set by Release
-            // reinitializes the state on the next update.
+            // Release frees the GPU memory and Allocate recreates it at the current resolution. The
+            // flag set by Release reinitializes the state on the next update.
             Release();
+            UpdateResolution();
             Allocate();
+
+            // A changed injection moves the input to the matching LOD.
+            if (isActiveAndEnabled)
+            {
+                ILodInput.Detach(_Input, AnimatedWavesLod.s_Inputs);
+                ILodInput.Detach(_Input, LevelLod.s_Inputs);
+                ILodInput.Attach(_Input, _InjectShape == ShallowWaterSimulationInjection.Waves ? AnimatedWavesLod.s_Inputs : LevelLod.s_Inputs);
+            }
         }
 
         void InitializeSimulation(CommandBuffer buffer)
@@ -821,6 +830,11 @@ namespace ValbeBex.Crest.ShallowWater
             var resolution = _GroundHeight.width;
             var texelSize = _Width / resolution;
 
+            // Clamped before the uniforms and the division that use it, so a zero or negative time
+            // step cannot produce an unbounded step count or velocity cap. The clamp is written
+            // back to the field, so the clamped value also persists.
+            _TimeStep = Mathf.Max(_TimeStep, 0.001f);
+
             properties.SetInteger(Crest.ShaderIDs.s_Resolution, resolution);
             properties.SetFloat(ShaderIDs.s_SimulationDeltaTime, _TimeStep);
             properties.SetFloat(ShaderIDs.s_DomainWidth, _Width);
@@ -845,11 +859,6 @@ namespace ValbeBex.Crest.ShallowWater
             {
                 PopulateGroundHeight(buffer);
             }
-
-            // Clamped before dividing, so a zero or negative time step cannot produce an unbounded
-            // step count. The clamp is written back to the field, so the clamped value also
-            // persists.
-            _TimeStep = Mathf.Max(_TimeStep, 0.001f);
 
             _TimeToSimulate += water.DeltaTime;
             // Number of fixed steps owed this frame, rounded up so the simulation never lags real
@@ -1112,6 +1121,12 @@ namespace ValbeBex.Crest.ShallowWater
                     wrapper.Dispatch((_Mask.width + 7) / 8, (_Mask.height + 7) / 8, 1);
                 }
 
+                // An odd iteration count leaves the result in the temporary, so it is copied back.
+                if (source == temporary0)
+                {
+                    buffer.CopyTexture(temporary0, _Mask);
+                }
+
                 buffer.ReleaseTemporaryRT(temporary0);
             }
 
@@ -1332,6 +1347,13 @@ namespace ValbeBex.Crest.ShallowWater
             properties = default;
 
             if (_InjectShape != ShallowWaterSimulationInjection.Waves)
+            {
+                return false;
+            }
+
+            // Baked textures exist for water level only, so baked waves have nothing to inject
+            // unless the simulation is forced to run.
+            if (_Mode == ShallowWaterSimulationMode.Baked && !_Debug._AlwaysExecuteSimulation)
             {
                 return false;
             }

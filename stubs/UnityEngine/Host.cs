@@ -92,6 +92,27 @@ namespace UnityEngine
             endOfFrame = null;
             Time.Reset();
             Application.Reset();
+            Graphics.renderedMeshes.Clear();
+            foreach (var method in RuntimeInitializeMethods()) method.Invoke(null, null);
+        }
+
+        private static readonly Dictionary<Assembly, List<MethodInfo>> initializeMethods = new();
+
+        /// The [RuntimeInitializeOnLoadMethod] methods of the loaded assemblies that use the engine.
+        private static IEnumerable<MethodInfo> RuntimeInitializeMethods()
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (!initializeMethods.TryGetValue(assembly, out var methods))
+                {
+                    methods = assembly.GetReferencedAssemblies().Any(a => a.Name == "UnityEngine")
+                        ? assembly.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))).ToList()
+                        : new List<MethodInfo>();
+                    initializeMethods[assembly] = methods;
+                }
+                foreach (var method in methods) yield return method;
+            }
         }
 
         /// Registers an asset that Resources.Load finds under the path.
