@@ -4,7 +4,6 @@ using UnityEditor;
 #endif
 
 using RaltaRix.Lugh.Binding;
-using RaltaRix.Lugh.Utils;
 
 
 public class DataTest : MonoBehaviour

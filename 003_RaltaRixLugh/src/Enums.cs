@@ -28,13 +28,6 @@ namespace RaltaRix.Lugh {
 		MOTION = 1,
 	}
 
-	[Flags]
-	public enum DataLinks {
-		BINDING = 1,
-		MIRROR = 2,
-		CALLBACK = 4,
-	}
-
 	/// <summary>
 	/// This enum is separate from the Binding enum of the same name.
 	/// </summary>

@@ -8,7 +8,7 @@ namespace RaltaRix.Lugh
     /// Base for sources that are a single flat level of named entries. Subclasses override Keys,
     /// GetRO and GetRW.
     /// </summary>
-    public abstract class FlatDataSourceBase : ScriptableObject, IDataSource
+    public abstract class FlatDataSourceBase : ScriptableObject, IDataSource, IDataExplorer
     {
         protected virtual IEnumerable<string> Keys()
         {

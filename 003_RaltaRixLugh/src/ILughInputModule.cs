@@ -3,7 +3,6 @@ using System;
 using Unity.Mathematics;
 
 using UnityEngine;
-using UnityEngine.UIElements;
 using UnityEngine.Events;
 
 namespace RaltaRix.Lugh {

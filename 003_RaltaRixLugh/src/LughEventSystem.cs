@@ -1,4 +1,3 @@
-using RaltaRix.Lugh.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -235,7 +234,7 @@ namespace RaltaRix.Lugh
 
             focus = target;
 
-            Guard.Release(ref setFocusGuard);
+            Guard.Release(out setFocusGuard);
         }
 
         public void Target(ILughInputModule module,GameObject target)

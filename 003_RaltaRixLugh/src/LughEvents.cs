@@ -21,6 +21,12 @@ namespace RaltaRix.Lugh {
 		public Vector2 position;
 	}
 
+	/// <summary>
+	/// Sent when the set of active UI flags changed; receivers read LughSystem.activeFlags again.
+	/// </summary>
+	public struct LughFlagChangeBroadcast {
+	}
+
 	public struct LughContextBroadcast {
 		public ILughEventSystem system;
 		public IAssetSelection scheme;

@@ -61,7 +61,7 @@ namespace RaltaRix.Lugh
         private void OnValidate()
         {
             foreach (var p in patterns)
-                p.filter.LoadCatalog(catalogPath: null);
+                p.filter.LoadCatalog(path: null);
         }
 
         private void Awake()

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using FuseCore;
+using RaltaRix;
 using UnityEngine;
 
 namespace RaltaRix.Lugh;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Watcher = FuseCore.Watcher;
+using Watcher = RaltaRix.Watcher;
 
 namespace RaltaRix.Lugh;
 

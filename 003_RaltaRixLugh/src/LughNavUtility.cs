@@ -37,7 +37,7 @@ public static class LughNavUtility
     /// Returns the outermost enabled ActorZone, since the climb runs from the widget up to the root
     /// and the last entry is the highest.
     /// </summary>
-    public static ActorZone GetActorZone(GameObject widget)
+    public static ActorZone GetActorZone(this GameObject widget)
     {
         if (widget == null) { return null; }
         widget.gameObject.ClimbHierarchy(hierarchyBuffer, static go =>
@@ -144,7 +144,7 @@ public static class LughNavUtility
     /// Checks every LughPanel from the object upward. OPENING always passes, while OPENED must also
     /// be interactable. With no panels the object counts as hot.
     /// </summary>
-    public static bool IsHot(GameObject go)
+    public static bool IsHot(this GameObject go)
     {
         if (go == null || !go.activeInHierarchy) { return false; }
 

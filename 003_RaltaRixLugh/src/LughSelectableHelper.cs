@@ -1,4 +1,4 @@
-using FuseCore;
+using RaltaRix;
 using UnityEngine;
 
 namespace RaltaRix.Lugh;

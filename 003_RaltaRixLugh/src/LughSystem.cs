@@ -1,4 +1,3 @@
-using RaltaRix.Lugh.Utility;
 using RaltaRix.Messaging;
 using System;
 using System.Collections.Generic;

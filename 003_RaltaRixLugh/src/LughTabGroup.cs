@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RaltaRix.Messaging;
 using UnityEngine;
 
 namespace RaltaRix.Lugh
@@ -99,11 +100,11 @@ namespace RaltaRix.Lugh
                 if (tab.toggle != selected)
                 {
                     tab.toggle.Set(false);
-                    tab.panel?.Close(false, onClose: null);
+                    tab.panel?.Close(false, callback: null);
                 }
                 else
                 {
-                    tab.panel?.Open(false, onOpen: null);
+                    tab.panel?.Open(false, callback: null);
                     currentTab = i;
                 }
             }

@@ -25,7 +25,7 @@ public static class LughUtility
     /// <summary>
     /// Also true when subject is parent.
     /// </summary>
-    public static bool IsChildOf(GameObject subject, GameObject parent)
+    public static bool IsChildOf(this GameObject subject, GameObject parent)
     {
         var current = subject;
         while (current != null)

@@ -172,7 +172,7 @@ namespace RaltaRix.Lugh {
 			if (tuple.stage != Stage.VALUE) { return (EndPoint) tuple.source; }
 			// The flag declares a dependency on selection so bound views refresh when the
 			// selection changes.
-			return new(pointer, source, sentinels: true, mutable: true, depends: this.selection);
+			return new(pointer, source, readable: true, writable: true, proxy: this.selection);
 		}
 
 		private bool IsSelected(VirtualPoint vp) {

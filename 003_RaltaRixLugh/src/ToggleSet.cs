@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Proxels;
-using Proxels.Game;
-using Proxels.UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Pool;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Proxels;
 using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.Pool;

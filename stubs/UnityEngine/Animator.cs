@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animator: it holds the parameters of its controller and their values. The host defines
-// the parameters (as the controller asset would); nothing is animated.
+// the parameters (as the controller asset would). Its current state advances in time; a parameter that changes
+// restarts it, as a controller moving to the state for that value would. Nothing is animated.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -14,7 +15,7 @@ namespace UnityEngine
         public AnimatorControllerParameterType type { get; internal set; }
     }
 
-    public class Animator : Behaviour
+    public partial class Animator : Behaviour
     {
         private readonly List<AnimatorControllerParameter> parameterList = new();
         private readonly Dictionary<int, float> values = new();
@@ -40,7 +41,11 @@ namespace UnityEngine
         private float Get(int id) => values.TryGetValue(id, out var v) ? v : 0f;
         private void Set(int id, float value)
         {
-            if (parameterList.Any(p => p.nameHash == id)) values[id] = value;
+            if (parameterList.Any(p => p.nameHash == id))
+            {
+                if (Get(id) != value) state.normalizedTime = 0f;
+                values[id] = value;
+            }
             else Debug.LogWarning($"Parameter '{id}' does not exist.");
         }
 
@@ -55,5 +60,40 @@ namespace UnityEngine
         public void SetTrigger(int id) => Set(id, 1);
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => Set(id, 0);
+    }
+}
+
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        public int shortNameHash { get; internal set; }
+        public float normalizedTime { get; internal set; }
+        public float length { get; internal set; }
+        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
+    }
+
+    public partial class Animator
+    {
+        private AnimatorStateInfo state = new() { length = 1f };
+
+        public bool keepAnimatorStateOnDisable { get; set; }
+
+        /// Host: the length in seconds of the states the controller plays.
+        public float stateLength { get => state.length; set => state.length = value; }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
+        public bool IsInTransition(int layerIndex) => false;
+
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
+        {
+            state.shortNameHash = stateNameHash;
+            state.normalizedTime = normalizedTime;
+        }
+
+        /// Advances the current state by deltaTime.
+        public void Update(float deltaTime) => state.normalizedTime += state.length > 0 ? deltaTime / state.length : 1f;
+
+        private void Update() => Update(Time.deltaTime);
     }
 }

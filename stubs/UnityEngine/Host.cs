@@ -92,6 +92,7 @@ namespace UnityEngine
             endOfFrame = null;
             Time.Reset();
             Application.Reset();
+            Input.Reset();
             Graphics.renderedMeshes.Clear();
             foreach (var method in RuntimeInitializeMethods()) method.Invoke(null, null);
         }
@@ -190,7 +191,7 @@ namespace UnityEngine
             return messageCache[(type, message)] = found;
         }
 
-        private static List<MonoBehaviour> LiveBehaviours() => allComponents.OfType<MonoBehaviour>().Where(b => !b.destroyed).ToList();
+        private static List<Behaviour> LiveBehaviours() => allComponents.OfType<Behaviour>().Where(b => !b.destroyed).ToList();
 
         private static void Awake(Component c)
         {
@@ -231,7 +232,8 @@ namespace UnityEngine
         /// Sends a message to every component of the hierarchy (e.g. OnCanvasGroupChanged).
         internal static void Broadcast(GameObject go, string message)
         {
-            foreach (var c in go.components.ToList()) Send(c, message);
+            foreach (var c in go.components.ToList())
+                if (c.awoken) Send(c, message);
             foreach (Transform child in go.transform) Broadcast(child.gameObject, message);
         }
 

@@ -599,4 +599,47 @@ namespace UnityEngine
         /// Both ends inclusive.
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
     }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        public Keyframe(float time, float value, float inTangent = 0, float outTangent = 0)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+        public float time, value, inTangent, outTangent;
+    }
+
+    /// Hermite interpolation between keys; clamped outside them.
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+        public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            var tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0));
+        }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0;
+            if (time <= keys[0].time) return keys[0].value;
+            for (var i = 1; i < keys.Length; i++)
+            {
+                if (time > keys[i].time) continue;
+                Keyframe a = keys[i - 1], b = keys[i];
+                var dt = b.time - a.time;
+                var t = (time - a.time) / dt;
+                float t2 = t * t, t3 = t2 * t;
+                return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+            }
+            return keys[^1].value;
+        }
+    }
 }

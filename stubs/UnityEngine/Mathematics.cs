@@ -11,6 +11,8 @@ namespace Unity.Mathematics
         public static float2 operator +(float2 a, float2 b) => new(a.x + b.x, a.y + b.y);
         public static float2 operator -(float2 a, float2 b) => new(a.x - b.x, a.y - b.y);
         public static float2 operator *(float2 a, float b) => new(a.x * b, a.y * b);
+        public static implicit operator UnityEngine.Vector2(float2 v) => new(v.x, v.y);
+        public static implicit operator float2(UnityEngine.Vector2 v) => new(v.x, v.y);
         public bool Equals(float2 other) => x.Equals(other.x) && y.Equals(other.y);
         public override bool Equals(object o) => o is float2 f && Equals(f);
         public override int GetHashCode() => HashCode.Combine(x, y);
@@ -22,6 +24,11 @@ namespace Unity.Mathematics
     {
         public float x, y, z;
         public float3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+        public static readonly float3 zero = default;
+        public float2 xy => new(x, y);
+        public static float3 operator +(float3 a, float3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static float3 operator -(float3 a, float3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static float3 operator *(float3 a, float b) => new(a.x * b, a.y * b, a.z * b);
         public bool Equals(float3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
         public override bool Equals(object o) => o is float3 f && Equals(f);
         public override int GetHashCode() => HashCode.Combine(x, y, z);

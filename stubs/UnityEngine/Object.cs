@@ -22,6 +22,7 @@ namespace UnityEngine
         internal virtual void SetName(string value) => objectName = value;
 
         public int GetInstanceID() => instanceId;
+        public HideFlags hideFlags { get; set; }
 
         /// Unity's null: a destroyed object compares equal to null.
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -91,6 +92,7 @@ namespace UnityEngine
         [SerializeField] internal bool m_Enabled = true;
         /// Whether OnEnable was the last of OnEnable/OnDisable sent.
         internal bool live;
+        internal bool started;
 
         public bool enabled
         {
@@ -108,7 +110,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool started;
         private CancellationTokenSource destroySource;
 
         public CancellationToken destroyCancellationToken => (destroySource ??= destroyed ? Cancelled() : new CancellationTokenSource()).Token;
@@ -148,6 +149,7 @@ namespace UnityEngine
         }
 
         public Transform transform => transformComponent;
+        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public Scene scene => new(destroyed ? "" : "Scene");
@@ -183,6 +185,12 @@ namespace UnityEngine
         {
             results.Clear();
             results.AddRange(GetComponents<T>());
+        }
+
+        public void GetComponents(Type type, List<Component> results)
+        {
+            results.Clear();
+            results.AddRange(components.Where(c => !c.destroyed && type.IsInstanceOfType(c)));
         }
 
         private IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
@@ -369,6 +377,12 @@ namespace UnityEngine
             return false;
         }
     }
+}
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }
 
 namespace UnityEngine.SceneManagement

@@ -45,7 +45,7 @@ namespace UnityEngine.Playables
         public override int GetHashCode() => handle.GetHashCode();
     }
 
-    public struct PlayableGraph
+    public partial struct PlayableGraph
     {
         internal List<Node> nodes;
         public static PlayableGraph Create(string name = null) => new() { nodes = new List<Node>() };

@@ -42,6 +42,13 @@ namespace UnityEngine.Pool
         }
     }
 
+    public static class GenericPool<T> where T : class, new()
+    {
+        private static readonly ObjectPool<T> pool = new(() => new T());
+        public static T Get() => pool.Get();
+        public static void Release(T toRelease) => pool.Release(toRelease);
+    }
+
     public static class CollectionPool<TCollection, TItem> where TCollection : class, ICollection<TItem>, new()
     {
         private static readonly ObjectPool<TCollection> pool = new(() => new TCollection(), actionOnRelease: c => c.Clear());

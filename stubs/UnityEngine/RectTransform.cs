@@ -11,11 +11,38 @@ namespace UnityEngine
         [SerializeField] private Vector2 m_Pivot = new(0.5f, 0.5f);
         [SerializeField] private float m_LocalZ;
 
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
+        public enum Axis { Horizontal, Vertical }
+
+        public Vector2 anchorMin { get => m_AnchorMin; set => Resize(() => m_AnchorMin = value); }
+        public Vector2 anchorMax { get => m_AnchorMax; set => Resize(() => m_AnchorMax = value); }
         public Vector2 anchoredPosition { get => m_AnchoredPosition; set => m_AnchoredPosition = value; }
-        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+        public Vector2 sizeDelta { get => m_SizeDelta; set => Resize(() => m_SizeDelta = value); }
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            var i = (int)axis;
+            var delta = m_SizeDelta;
+            delta[i] = size - parentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+            sizeDelta = delta;
+        }
+
+        /// Applies a change; when the size changed, OnRectTransformDimensionsChange goes to this object and to the
+        /// children whose size follows it.
+        private void Resize(System.Action change)
+        {
+            var before = rect.size;
+            change();
+            if (rect.size != before) DimensionsChanged();
+        }
+
+        private void DimensionsChanged()
+        {
+            foreach (var b in gameObject.GetComponents<Behaviour>())
+                if (b.live) EngineHost.Send(b, "OnRectTransformDimensionsChange");
+            foreach (Transform child in this)
+                if (child is RectTransform rt && rt.m_AnchorMin != rt.m_AnchorMax) rt.DimensionsChanged();
+        }
 
         private Rect parentRect => parent is RectTransform p ? p.rect : Rect.zero;
 

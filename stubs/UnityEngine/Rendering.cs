@@ -97,7 +97,9 @@ namespace UnityEngine
     public sealed class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName) => componentMenu = menuName;
+        public AddComponentMenu(string menuName, int order) : this(menuName) => componentOrder = order;
         public string componentMenu { get; }
+        public int componentOrder { get; }
     }
 }
 

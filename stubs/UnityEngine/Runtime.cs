@@ -45,6 +45,20 @@ namespace UnityEngine
         public static string dataPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "Assets").Replace('\\', '/');
         public static CancellationToken exitCancellationToken => exitSource.Token;
         public static event Action<string, string, LogType> logMessageReceived;
+        public static event Action<bool> focusChanged;
+        private static bool focused = true;
+
+        /// Host: setting it raises focusChanged, as the player does when the window gains or loses focus.
+        public static bool isFocused
+        {
+            get => focused;
+            set
+            {
+                if (focused == value) return;
+                focused = value;
+                focusChanged?.Invoke(value);
+            }
+        }
 
         internal static void Log(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
 
@@ -53,6 +67,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            focused = true;
             exitSource.Cancel();
             exitSource = new CancellationTokenSource();
         }

@@ -93,8 +93,8 @@ namespace RaltaRix
         public static float Remap(float value, Vector2 oldRange, Vector2 newRange, bool clamp = true)
             => Remap(value, oldRange.x, oldRange.y, newRange.x, newRange.y, clamp);
 
-        public static float Remap01(float value, float oldMin, float oldMax, bool clamp = true)
-            => Remap(value, oldMin, oldMax, 0f, 1f, clamp);
+        public static float Remap01(float value, float start, float end, bool clamp = true)
+            => Remap(value, start, end, 0f, 1f, clamp);
 
         public static float Remap01(float value, Vector2 oldRange, bool clamp = true)
             => Remap(value, oldRange.x, oldRange.y, 0f, 1f, clamp);

@@ -386,7 +386,7 @@ namespace RaltaRix
             return field != null | prop != null;
         }
 
-        public static T GetValue<T>(object owner, string varName)
+        public static T GetValue<T>(this object owner, string varName)
         {
             // Passing a Type reads static members; passing an instance reads from that object.
             var t = owner as Type ?? owner.GetType();
@@ -404,7 +404,7 @@ namespace RaltaRix
             throw new NotImplementedException();
         }
 
-        public static void SetValue<T>(object owner, string varName, T value)
+        public static void SetValue<T>(this object owner, string varName, T value)
         {
             var t = owner as Type ?? owner.GetType();
             var field = t.GetAllFields(BindingFlags.FlattenHierarchy | BindingFlags.Static | BindingFlags.Public | BindingFlags.Instance, true).FirstOrDefault(

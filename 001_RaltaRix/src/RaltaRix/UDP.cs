@@ -67,7 +67,7 @@ namespace RaltaRix
             init?.Invoke();
         }
 
-        public static bool RunOnce (ref bool marker)
+        public static bool RunOnce (this ref bool marker)
         {
             if (marker)
                 return false;

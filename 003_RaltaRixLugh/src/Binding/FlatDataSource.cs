@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FuseCore.Reflection;
+using RaltaRix;
 using UnityEngine;
 
 namespace RaltaRix.Lugh.Binding {

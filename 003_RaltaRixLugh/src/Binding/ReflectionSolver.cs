@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Reflection;
-using FuseCore.Reflection;
+using RaltaRix;
 
 namespace RaltaRix.Lugh.Binding {
 	public partial class ReflectionSolver : IDataSolver {
