@@ -33,6 +33,7 @@ static partial class Program
         Make("Test").AddComponent<Test>();
         BuildCloth();
         BuildWater();
+        BuildUi();
     }
 
     static void Main()
@@ -47,6 +48,14 @@ static partial class Program
                 afterFrame?.Invoke();
             }
         };
+        commands["press"] = a => Input.SetButton(a[0], true);
+        commands["release"] = a => Input.SetButton(a[0], false);
+        commands["axis"] = a => Input.SetAxis(a[0], float.Parse(a[1], CultureInfo.InvariantCulture));
+        commands["mouse"] = a => Input.mousePosition = new Vector3(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture));
+        // The mouse's left button, as Unity's default input settings name it.
+        commands["mousedown"] = a => Input.SetButton("Fire1", true);
+        commands["mouseup"] = a => Input.SetButton("Fire1", false);
+        commands["scroll"] = a => Input.Scroll(new Vector2(0, float.Parse(a[0], CultureInfo.InvariantCulture)));
         commands["active"] = a => Named(a[0]).SetActive(a[1] == "on");
         commands["set"] = a => EngineHost.Set(ComponentOf(a[0], a[1]), a[2], string.Join(" ", a.Skip(3)));
         commands["call"] = a =>
