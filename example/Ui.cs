@@ -2,6 +2,7 @@
 // with two buttons and a toggle whose events print.
 using System;
 using System.Collections.Generic;
+using RaltaRix;
 using RaltaRix.Lugh;
 using UnityEngine;
 using UnityEngine.UI;
@@ -55,7 +56,48 @@ static partial class Program
 
         Control<LughButton>("ButtonA", new Vector2(0, 100)).onTrigger.AddListener(() => Console.WriteLine("ButtonA: trigger"));
         Control<LughButton>("ButtonB", new Vector2(0, 0)).onTrigger.AddListener(() => Console.WriteLine("ButtonB: trigger"));
-        Control<LughToggle>("Toggle", new Vector2(0, -100)).onToggle.AddListener(v => Console.WriteLine($"Toggle: {(v ? "on" : "off")}"));
+        var toggle = Control<LughToggle>("Toggle", new Vector2(0, -100));
+        toggle.onToggle.AddListener(v => Console.WriteLine($"Toggle: {(v ? "on" : "off")}"));
+
+        // A shortcut on the broadcast action Cancel.
+        var shortcut = Make("CancelShortcut").AddComponent<LughActionTrigger>();
+        shortcut.action = "Cancel";
+        shortcut.onTrigger.AddListener(() => Console.WriteLine("CancelShortcut: trigger"));
+
+        // UI flags: the project's settings asset, found by Resources under "Lugh", lists them. The toggle opens the
+        // menu panel, which raises the flag Menu while open; the hint panel opens while the flag is set.
+        var flags = ScriptableObject.CreateInstance<TagCatalog>();
+        var menuFlag = ScriptableObject.CreateInstance<TagAsset>();
+        menuFlag.name = "Menu";
+        flags.assets.Add(menuFlag);
+        var settings = ScriptableObject.CreateInstance<LughSettings>();
+        settings.uiFlags = flags;
+        EngineHost.AddResource("Lugh", settings);
+
+        var menu = UiObject("MenuPanel", canvas.transform, new Vector2(400, 0), new Vector2(300, 300)).gameObject.AddComponent<LughPanel>();
+        menu.flags.catalog = settings.uiFlags;
+        menu.flags["Menu"] = true;
+        toggle.onToggleOn.AddListener(menu.TransitionOpen);
+        toggle.onToggleOff.AddListener(menu.TransitionClose);
+        var hintObject = UiObject("MenuHint", canvas.transform, new Vector2(-400, 0), new Vector2(300, 100)).gameObject;
+        hintObject.SetActive(false);
+        var hint = hintObject.AddComponent<LughPanel>();
+        hint.keepActive = true;
+        var flagControl = hintObject.AddComponent<LughFlagPanelControl>();
+        flagControl.panel = hint;
+        flagControl.defaultOpen = LughFlagPanelControl.State.OFF;
+        var pattern = new LughFlagPanelControl.Record { filter = new UiFlags() };
+        pattern.filter.LoadCatalog();
+        pattern.filter["Menu"] = true;
+        pattern.open = LughFlagPanelControl.State.ON;
+        flagControl.patterns = new List<LughFlagPanelControl.Record> { pattern };
+        hintObject.SetActive(true);
+        foreach (var panel in new[] { menu, hint })
+        {
+            var panelName = panel.name;
+            panel.onOpened.AddListener(() => Console.WriteLine($"{panelName}: opened"));
+            panel.onClosed.AddListener(() => Console.WriteLine($"{panelName}: closed"));
+        }
 
         ILughInputModule last = null;
         afterFrame += () =>

@@ -4,6 +4,10 @@ using UnityEngine;
 namespace RaltaRix.Lugh {
 	public class LughButtonStateStore {
         public GameObject target;
+        /// <summary>
+        /// The handler of the last press, kept after its release so the next press can count on.
+        /// </summary>
+        public GameObject lastTarget;
 		public  float    clickTime;
 		public  int      clickCount;
     }
@@ -53,7 +57,7 @@ namespace RaltaRix.Lugh {
             var incomingTarget = broadcast ? null : LughEventDispatcher.GetHandler<LughActiveEvent>(system.focus);
             var incomingFocus = broadcast ? null : system.focus;
 
-            var isStateChange = incomingTarget != state.target;
+            var isStateChange = incomingTarget != state.lastTarget;
 
             // Basic button press must have a valid target
             if (!broadcast && incomingTarget == null) {
@@ -70,6 +74,7 @@ namespace RaltaRix.Lugh {
             var multiClickIsInTimeout = state.clickTime != 0 && timeDelta < multiClickTimeout;
             state.clickCount =  multiClickIsInTimeout && !isStateChange ? state.clickCount + 1 : 1;
             state.clickTime  =  Time.unscaledTime;
+            state.lastTarget =  incomingTarget;
 
             if (broadcast) {
                 state.target =  null;

@@ -120,9 +120,11 @@ namespace RaltaRix.Lugh
             if (isShortcutOn)
             {
                 // While the shortcut is shown the selectable is locked, so it cannot also be
-                // reached by navigation; with no selectable an empty handle is stored, so the
-                // later Release has something to call.
-                selectableLock = selectable?.selectionLock.GetLock() ?? new  MultiLock.Handle();
+                // reached by navigation; the handle is reacquired so repeated updates hold one
+                // lock. With no selectable an empty handle is stored, so the later Release has
+                // something to call.
+                selectableLock = selectable?.selectionLock.Reacquire(selectableLock) ?? new  MultiLock.Handle();
+                selectableLock.active = true;
                 // useSetState requires an interactable here, since SetState is called without a
                 // null check.
                 if (useSetState)

@@ -340,10 +340,13 @@ namespace RaltaRix.Lugh
 
             if (selection != null)
             {
-                // Under motion control, selecting also moves focus, so highlight follows
-                // selection.
+                // Under motion control, selecting also moves focus and target, so highlight and
+                // button presses follow selection.
                 if (activeModule?.controlType == ControlType.MOTION)
+                {
                     Focus(module,selection);
+                    Target(module,selection);
+                }
             }
         }
 

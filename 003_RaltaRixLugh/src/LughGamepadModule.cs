@@ -157,7 +157,7 @@ namespace RaltaRix.Lugh {
 
         protected virtual void UpdateGamepadData(ILughEventSystem system) {
             // Button events carry the focused object's position, or zero when nothing has focus.
-            buttonLogic.position = system.focus == null ? Vector2.zero : system.focus.transform.position.xz();
+            buttonLogic.position = system.focus == null ? Vector2.zero : system.focus.transform.position.xy();
             buttonLogic.ClearEvents();
 
             buttonLogic.UpdateButtons(focusActions, ComputeButtonFlags);

@@ -65,6 +65,8 @@ namespace RaltaRix.Lugh
     // Needed to handle how groupBlocksRaycasts is a stack.
     protected virtual void OnEnable()
     {
+      // The serialized flag reaches the lock here too, as OnValidate runs only in the editor.
+      LughInteractableHelper.UpdateSelfLock(this, _interactable);
       // Applies the cached states to the animator again after enabling.
       LughInteractableHelper.Enable(animator, states);
     } // OnEnable

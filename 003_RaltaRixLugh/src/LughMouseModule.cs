@@ -202,7 +202,7 @@ namespace RaltaRix.Lugh {
                 // When selection is forced, button events report the focused object's position
                 // instead of the pointer's.
                 if (selectLogic.ForceSelection(system)) {
-                    buttonLogic.position = system.focus == null ? Vector2.zero : system.focus.transform.position.xz();
+                    buttonLogic.position = system.focus == null ? Vector2.zero : system.focus.transform.position.xy();
                 }
 
                 selectLogic.ProcessNavMotion(system);

@@ -58,6 +58,7 @@ namespace RaltaRix.Lugh
     // Needed to handle how groupBlocksRaycasts is a stack.
     protected virtual void OnEnable()
     {
+      LughSelectableHelper.UpdateSelfLock(this, _selectable);
       LughSelectableHelper.Enable(this, control);
     }
     protected virtual void Update()

@@ -188,12 +188,15 @@ namespace RaltaRix.Lugh
         /// <returns>Whether or not any client consumed the event data.</returns>
         public static bool Broadcast<T>(T eventData) where T:struct
         {
-            // The consumed flag is a single shared static. A Broadcast nested inside a handler
-            // resets it, which affects the outer broadcast's result.
+            // The consumed flag is a single shared static, so a Broadcast nested inside a handler
+            // saves and restores the outer broadcast's state.
+            var outerConsumed = eventConsumed;
             eventConsumed = false;
             messageBus.Publish(eventData);
 
-            return eventConsumed;
+            var consumed = eventConsumed;
+            eventConsumed = outerConsumed;
+            return consumed;
         }
 
         static void Bridge<T>(ILughEventHandler<T> instance,T eventData) where T:struct

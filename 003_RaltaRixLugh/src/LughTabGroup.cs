@@ -114,10 +114,9 @@ namespace RaltaRix.Lugh
                 return  true;
             else 
             {
-                // With no tab changing, a set defaultTab is switched on even when another tab was
-                // selected.
-                if (changed == null && defaultTab != null)
-                    defaultTab.Set(true);
+                // With no tab changing, the selected tab is switched on.
+                if (changed == null)
+                    selected.Set(true);
                 return  false;
             }
         }

@@ -34,7 +34,7 @@ namespace RaltaRix.Lugh
 
             int idx = GetSelected();
             // If nothing is selected GetSelected gives -1, which Prev treats as the start.
-            idx = idx <= 0 ? rollover ? widgetSet.count - 1 : idx : idx - 1;
+            idx = idx <= 0 ? rollover ? widgetSet.count - 1 : 0 : idx - 1;
             SetSelected(idx);
         }
 

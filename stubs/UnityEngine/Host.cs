@@ -47,6 +47,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime = 1f / 60f)
         {
             Time.Advance(deltaTime);
+            Application.DeliverFocusEvent();
             foreach (var b in LiveBehaviours())
                 if (!b.started && b.live)
                 {

@@ -48,7 +48,10 @@ namespace UnityEngine
         public static event Action<bool> focusChanged;
         private static bool focused = true;
 
-        /// Host: setting it raises focusChanged, as the player does when the window gains or loses focus.
+        private static bool focusEventPending;
+
+        /// Host: the window gains or loses focus; focusChanged is raised at the start of the next frame, as the
+        /// player does.
         public static bool isFocused
         {
             get => focused;
@@ -56,8 +59,15 @@ namespace UnityEngine
             {
                 if (focused == value) return;
                 focused = value;
-                focusChanged?.Invoke(value);
+                focusEventPending = !focusEventPending;
             }
+        }
+
+        internal static void DeliverFocusEvent()
+        {
+            if (!focusEventPending) return;
+            focusEventPending = false;
+            focusChanged?.Invoke(focused);
         }
 
         internal static void Log(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
@@ -68,6 +78,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             focused = true;
+            focusEventPending = false;
             exitSource.Cancel();
             exitSource = new CancellationTokenSource();
         }

@@ -69,6 +69,42 @@ public abstract class LughTest : EngineTest
         return control;
     }
 
+    /// A catalog of tag assets with the given names.
+    protected static RaltaRix.TagCatalog Catalog(params string[] names)
+    {
+        var catalog = ScriptableObject.CreateInstance<RaltaRix.TagCatalog>();
+        foreach (var n in names)
+        {
+            var tag = ScriptableObject.CreateInstance<RaltaRix.TagAsset>();
+            tag.name = n;
+            catalog.assets.Add(tag);
+        }
+        return catalog;
+    }
+
+    protected static T Tags<T>(RaltaRix.TagCatalog catalog, params string[] names) where T : RaltaRix.MultiTag, new()
+    {
+        var tags = new T { catalog = catalog };
+        foreach (var n in names) tags[n] = true;
+        return tags;
+    }
+
+    protected static RaltaRix.SingleTag Tag(RaltaRix.TagCatalog catalog, string name)
+    {
+        var tag = new RaltaRix.SingleTag { catalog = catalog };
+        tag[name] = true;
+        return tag;
+    }
+
+    /// A serialized field's value, as the inspector shows it.
+    protected static T Serialized<T>(object target, string field)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is { } f)
+                return (T)f.GetValue(target);
+        throw new MissingFieldException(field);
+    }
+
     protected void Press(string button, int frames = 1)
     {
         Input.SetButton(button, true);
@@ -86,4 +122,28 @@ public abstract class LughTest : EngineTest
         Press(button);
         Release(button);
     }
+}
+
+/// Records the events of type T that reach its object, and answers them with a fixed result.
+public class Recorder<T> : MonoBehaviour, RaltaRix.Lugh.ILughEventHandler<T> where T : struct
+{
+    public readonly List<T> events = new();
+    public bool result = true;
+    public System.Action<T> onHandle;
+
+    public bool Handle(T eventData)
+    {
+        events.Add(eventData);
+        onHandle?.Invoke(eventData);
+        return result;
+    }
+
+    bool RaltaRix.Lugh.ILughEventHandler<T>.enabled => enabled;
+}
+
+/// Runs a check during the frame's Update, where the components read their input.
+public class Probe : MonoBehaviour
+{
+    public System.Action onUpdate;
+    void Update() => onUpdate?.Invoke();
 }

@@ -130,6 +130,11 @@ namespace RaltaRix
             if (this.interactable.interactionLock.locked)
                 return false;
 
+            // The button logic repeats the state every held frame; only a change starts or ends
+            // a hold.
+            if (this.isPressed == eventData.state)
+                return true;
+
             this.isPressed = eventData.state;
 
             // Possible new hold attempt

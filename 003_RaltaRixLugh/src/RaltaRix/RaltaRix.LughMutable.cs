@@ -62,6 +62,8 @@ namespace RaltaRix
         void OnDisable()
         {
             LughSystem.UnsubscribeAll(this);
+            this.interactableLock.Release();
+            this.selectableLock.Release();
         }
 
         bool UpdateState(IAssetSelection scheme)
@@ -70,13 +72,19 @@ namespace RaltaRix
 
             if (isOn)
             {
-                // A lock is taken each time the scheme matches; the handle is released only when
-                // the scheme stops matching.
+                // The handles are reacquired, so repeated matches hold one lock each; they are
+                // released when the scheme stops matching or this component is disabled.
                 if (this.interactable != null && lockInteractable)
-                    this.interactableLock = interactable.interactionLock.GetLock(true);
+                {
+                    this.interactableLock = interactable.interactionLock.Reacquire(this.interactableLock);
+                    this.interactableLock.active = true;
+                }
 
                 if (this.selectable != null && lockSelectable)
-                    this.selectableLock = selectable.selectionLock.GetLock(true);
+                {
+                    this.selectableLock = selectable.selectionLock.Reacquire(this.selectableLock);
+                    this.selectableLock.active = true;
+                }
 
                 if (this.interactable != null && useSetState)
                     this.interactable.SetState(setState, true);

@@ -1,0 +1,101 @@
+using System.Linq;
+using RaltaRix;
+using RaltaRix.Lugh;
+using UnityEngine;
+using Xunit;
+
+public class ButtonTests : LughTest
+{
+    LughButton button;
+    Recorder<LughTriggerEvent> triggers;
+
+    public ButtonTests()
+    {
+        BuildEventSystem();
+        button = Control<LughButton>("B", Vector2.zero);
+        triggers = button.gameObject.AddComponent<Recorder<LughTriggerEvent>>();
+        button.onActiveOn.AddListener(() => log.Add("active on"));
+        button.onActiveOff.AddListener(() => log.Add("active off"));
+        button.onTrigger.AddListener(() => log.Add("trigger"));
+        EngineHost.Frame();
+    }
+
+    [Fact]
+    public void APressActivatesAndItsReleaseOverTheButtonTriggers()
+    {
+        Input.mousePosition = new Vector3(960, 540);
+        EngineHost.Frame();
+        Press("Fire1");
+        Assert.True(button.GetState(ILughInteractable.ACTIVATED));
+        Input.mousePosition = new Vector3(10, 10);
+        EngineHost.Frame();
+        Assert.False(button.GetState(ILughInteractable.ACTIVATED));
+        Input.mousePosition = new Vector3(960, 540);
+        EngineHost.Frame();
+        Assert.True(button.GetState(ILughInteractable.ACTIVATED));
+        Release("Fire1");
+        Assert.Equal(new[] { "active on", "active off", "active on", "active off", "trigger" }, log.Where(l => !l.Contains("highlight")));
+
+        log.Clear();
+        Press("Fire1");
+        Input.mousePosition = new Vector3(10, 10);
+        EngineHost.Frame();
+        Release("Fire1");
+        Assert.DoesNotContain("trigger", log);
+    }
+
+    [Fact]
+    public void QuickClicksCountUp()
+    {
+        Click("Submit");
+        Click("Submit");
+        Click("Submit");
+        EngineHost.Frames(30);
+        Click("Submit");
+
+        Assert.Equal(new[] { 1, 2, 3, 1 }, triggers.events.Select(e => e.count));
+    }
+
+    [Fact]
+    public void ALockedButtonNeitherActivatesNorTriggers()
+    {
+        button.interactableSelf = false;
+        Click("Submit");
+        Assert.Empty(log.Where(l => !l.Contains("highlight")));
+        button.interactableSelf = true;
+        EngineHost.Frame();
+        Click("Submit");
+        Assert.Equal("trigger", log[^1]);
+    }
+
+    [Fact]
+    public void AHoldCompletesAfterItsTimeAndReportsProgress()
+    {
+        var holdable = button.gameObject.AddComponent<LughHoldable>();
+        holdable.interactable = button;
+        holdable.completion = 0.5f;
+        holdable.useDelay = true;
+        holdable.delay = 0.1f;
+        holdable.onHold.AddListener(() => log.Add("hold"));
+        holdable.onComplete.AddListener(() => log.Add("complete"));
+        holdable.onCancel.AddListener(() => log.Add("cancel"));
+        holdable.onRelease.AddListener(() => log.Add("release"));
+        var progress = 0f;
+        holdable.onProgress.AddListener(p => progress = p);
+
+        Press("Submit", 3);
+        Release("Submit");
+        Assert.DoesNotContain("hold", log);
+
+        Press("Submit", 25);
+        Assert.True(holdable.isHeld);
+        Assert.InRange(progress, 0.4f, 0.8f);
+        Release("Submit");
+        Assert.Equal(new[] { "hold", "cancel", "release" }, log.Where(l => l is "hold" or "complete" or "cancel" or "release"));
+
+        log.Clear();
+        Press("Submit", 45);
+        Release("Submit");
+        Assert.Equal(new[] { "hold", "complete", "release" }, log.Where(l => l is "hold" or "complete" or "cancel" or "release"));
+    }
+}
