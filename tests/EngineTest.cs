@@ -19,5 +19,13 @@ public abstract class EngineTest : IDisposable
 
     private void OnLog(string message, string stackTrace, LogType type) => log.Add(type == LogType.Log ? message : $"{type}: {message}");
 
-    public virtual void Dispose() => Application.logMessageReceived -= OnLog;
+    /// Set by a test that expects an exception to be logged.
+    protected bool exceptionsExpected;
+
+    /// An exception that a component threw during the test fails it, as it would show in the console.
+    public virtual void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        if (!exceptionsExpected) Assert.DoesNotContain(log, l => l.StartsWith("Exception:") || l.StartsWith("Error:") && l.Contains("Exception"));
+    }
 }

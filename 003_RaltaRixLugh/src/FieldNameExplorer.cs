@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace RaltaRix.Lugh
 {
@@ -17,9 +18,18 @@ namespace RaltaRix.Lugh
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The null key is the widget's own field; another key names a child holding the field.
+        /// </summary>
         public DataPoint Key(object pointer, string key, DataPoint parent)
         {
-            throw new NotImplementedException();
+            if (!(pointer is Transform widget))
+            {
+                return DataPoint.INVALID;
+            }
+
+            var field = (key == null ? widget : widget.Find(key))?.GetComponent<IField>();
+            return field == null ? DataPoint.INVALID : new DataPoint(field, this, parent, key);
         }
 
         public DataPoint Idx(object pointer, int index, DataPoint parent)
@@ -63,9 +73,12 @@ namespace RaltaRix.Lugh
             return pointer is IField field && field.Set(point);
         }
 
+        /// <summary>
+        /// A field is a leaf; the widget holding fields is a keyed container.
+        /// </summary>
         public DataType DataType(object pointer)
         {
-            throw new NotImplementedException();
+            return pointer is IField ? Lugh.DataType.LITERAL : Lugh.DataType.DICTIONARY;
         }
 
         /// <summary>

@@ -17,9 +17,9 @@ namespace RaltaRix.Lugh
       {
         set.onApply?.Invoke(payload);
         target = payload.result;
-        // Returns true when the result equals the current entry, the reverse of the single-control
-        // version.
-        return EqualityComparer<T>.Default.Equals(set[index], target);
+        // Returns true only when the rewritten target differs from the current entry, as the
+        // single-control version does.
+        return !EqualityComparer<T>.Default.Equals(set[index], target);
       }
     }
 

@@ -109,6 +109,15 @@ namespace RaltaRix.Lugh
 
                 SetInternal(dataSource.Get<float>());
             }
+
+            // Locks are reapplied on enable because OnDisable released them all.
+            foreach (var sub in this.subControls)
+            {
+                var newHandle = sub.interactionLock.Reacquire(handles.ForceGet(sub));
+
+                handles[sub] = newHandle;
+                newHandle.active = !interactable;
+            }
         }
 
         private void BindUpdate(EndPoint endPoint)
@@ -118,7 +127,9 @@ namespace RaltaRix.Lugh
 
         private void OnDisable()
         {
-            DataBinder.I.Free(this.dataSource, this.BindUpdate);
+            // Only a bound rollover has a callback to free, as in OnEnable.
+            if (dataSource.isSet)
+                DataBinder.I.Free(this.dataSource, this.BindUpdate);
 
             // Releases all sub-control locks, so they open again while this control is disabled.
             this.handles.Values.ForEach(h => h.Release());

@@ -116,7 +116,9 @@ namespace RaltaRix.Lugh
 
         private void OnDisable()
         {
-            DataBinder.I.Free(this.dataSource, this.BindUpdate);
+            // Only a bound rollover has a callback to free, as in OnEnable.
+            if (dataSource.isSet)
+                DataBinder.I.Free(this.dataSource, this.BindUpdate);
 
             this.handles.Values.ForEach(h => h.Release());
             this.handles.Clear();
@@ -195,9 +197,6 @@ namespace RaltaRix.Lugh
 
             if (dataSource.isSet)
                 dataSource.Set(value);
-            
-            if (dataSource.isSet)
-                dataSource.Set(newValue);
 
             UpdateVisual();
         }

@@ -276,8 +276,8 @@ namespace RaltaRix.Lugh
         foreach (EndPoint endPoint in referenceTargets)
         {
           // Removes the reverse entry for each partner and drops a partner whose list is now
-          // empty.
-          List<EndPoint> subdoubleReferences = from[endPoint.id];
+          // empty; a one-way partner has no list of its own.
+          if (!from.TryGetValue(endPoint.id, out List<EndPoint> subdoubleReferences)) continue;
           subdoubleReferences.Remove(target);
           if (subdoubleReferences.Count != 0) continue;
           from.Remove(endPoint.id);

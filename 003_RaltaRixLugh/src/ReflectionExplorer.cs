@@ -144,7 +144,13 @@ namespace RaltaRix.Lugh
                 return Array.Empty<string>();
             }
 
-            // Lists instance and static fields and properties, non-public ones included.
+            // A dictionary lists its keys; any other object lists its instance and static fields and
+            // properties, non-public ones included.
+            if (pointer is IDictionary dictionary)
+            {
+                return dictionary.Keys.Cast<object>().Select(k => k.ToString());
+            }
+
             return pointer.GetType().GetAllFields(ALL_FLAGS)
                 .Select(fi => fi.Name)
                 .Concat(pointer.GetType().GetAllProperties(ALL_FLAGS)
@@ -153,7 +159,7 @@ namespace RaltaRix.Lugh
 
         public IEnumerable<int> Indices(object pointer)
         {
-            if (DataType(pointer) != Lugh.DataType.DICTIONARY)
+            if (DataType(pointer) != Lugh.DataType.ARRAY)
             {
                 return Array.Empty<int>();
             }
@@ -165,7 +171,7 @@ namespace RaltaRix.Lugh
 
         private IEnumerable<int> BuildIndices(int count)
         {
-            throw new NotImplementedException();
+            return Enumerable.Range(0, count);
         }
 
         public int Count(object pointer)
@@ -175,7 +181,7 @@ namespace RaltaRix.Lugh
                 case Lugh.DataType.ARRAY:
                     return ((IList) pointer).Count;
                 case Lugh.DataType.DICTIONARY:
-                    return ((IDictionary) pointer).Count;
+                    return pointer is IDictionary dictionary ? dictionary.Count : Keys(pointer).Count();
                 default:
                     return 0;
             }

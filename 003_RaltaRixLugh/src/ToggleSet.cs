@@ -141,9 +141,11 @@ namespace RaltaRix.Lugh
 			widget.gameObject.SetActive(true);
 			
 			// Binding is set up before the handlers are attached, so changes made during setup do
-			// not raise change events.
+			// not raise change events. Handlers attached by Init are replaced, not added twice.
 			binding?.Setup(index, widget.gameObject);
+			widget.onApply -= OnWidgetApply;
 			widget.onApply += OnWidgetApply;
+			widget.onForce -= OnWidgetForce;
 			widget.onForce += OnWidgetForce;
 
 			return (RectTransform) widget.gameObject.transform;

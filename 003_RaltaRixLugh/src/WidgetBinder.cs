@@ -6,7 +6,7 @@ using TMPro;
 
 namespace RaltaRix.Lugh {
 	/// <summary>
-	/// Binds the widget to the data while enabled and frees that same point on disable.
+	/// Binds the widget to the data while enabled and frees the widget's bindings on disable.
 	/// </summary>
 	public class WidgetBinder : MonoBehaviour {
 		public RectTransform widget;
@@ -22,7 +22,7 @@ namespace RaltaRix.Lugh {
 		}
 
 		private void OnDisable() {
-			DataBinder.I.Free(this.dataPoint);
+			DataBinder.I.Free(this.widget);
 		}
 	}
 }

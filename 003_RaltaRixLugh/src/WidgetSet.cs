@@ -275,8 +275,9 @@ namespace RaltaRix.Lugh
 				Source.POOLED => Mathf.Min(index, ItemCount() - 1),
 				_             => throw new ArgumentOutOfRangeException()
 			};
+			// A static view released before is brought back like a new one.
 			var (widget, isNew) = source switch {
-				Source.STATIC => (toggles[index], false),
+				Source.STATIC => (toggles[index], !toggles[index].gameObject.activeSelf),
 				Source.POOLED => GetPooledWidget(index),
 				_             => throw new ArgumentOutOfRangeException()
 			};
@@ -284,8 +285,8 @@ namespace RaltaRix.Lugh
 			if(preview) 
 				widget.gameObject.hideFlags = HideFlags.DontSave;
 			
-			// Static views and widgets already live are returned without being rebound; Refresh
-			// does the rebinding.
+			// Widgets already live are returned without being rebound; Refresh does the
+			// rebinding.
 			if(isNew)
 			{
 				if(parent != null) widget.transform.SetParent(parent, false);

@@ -55,6 +55,7 @@ public class AsyncTests : EngineTest
         Assert.Equal("after 0.1 s", seen[^1]);
         Assert.True(done);
 
+        exceptionsExpected = true;
         Fail().Forget();
         EngineHost.Frame();
         Assert.Contains(log, l => l.StartsWith("Exception: System.InvalidOperationException: boom"));

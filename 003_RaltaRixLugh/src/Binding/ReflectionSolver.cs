@@ -20,13 +20,13 @@ namespace RaltaRix.Lugh.Binding {
 		#region IDataSolver
 
         /// <summary>
-        /// Keys are taken from the hook's parent value, not from the value the hook points to.
+        /// Keys are taken from the value the hook points to.
         /// </summary>
         public IEnumerable<string> Keys(DataHook dataHook) {
 	        // that means a non object is given
-	        if (dataHook.parent.type != DataType.DICT && dataHook.parent.type != DataType.OBJECT) return Array.Empty<string>();
-            object resolved = dataHook.parent.Resolve();
-	        return dataHook.parent.type switch {
+	        if (dataHook.type != DataType.DICT && dataHook.type != DataType.OBJECT) return Array.Empty<string>();
+            object resolved = dataHook.Resolve();
+	        return dataHook.type switch {
 		        DataType.DICT => ((IDictionary)resolved).Keys.Cast<string>(),
 		        DataType.OBJECT => resolved.GetType().GetAllFields(ALL_FLAGS).Select(fi => fi.Name)
 		                           .Concat(resolved.GetType().GetAllProperties(ALL_FLAGS).Select(fi => fi.Name)),

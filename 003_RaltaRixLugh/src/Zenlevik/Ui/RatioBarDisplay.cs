@@ -15,11 +15,12 @@ namespace Zenlevik.Ui
         }
 
         /// <summary>
-        /// Data points are always read as float, so int bindings also pass through here.
+        /// Data points are read as numbers and converted to float, so int bindings also pass
+        /// through here.
         /// </summary>
         bool RaltaRix.Lugh.IField.Set(RaltaRix.Lugh.DataPoint point)
         {
-            return Set(point.Get<float>());
+            return Set(System.Convert.ToSingle(point.Get()));
         }
 
         public bool Set(float value)

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using RaltaRix.Lugh;
+using TMPro;
+using UnityEngine;
+
+/// The game's data for the binding tests: a plain object, reached through a data source component.
+public class Hero
+{
+    public int hp = 30;
+    public int maxHp = 40;
+    public float speed = 1.5f;
+    public string name = "Ayla";
+    public bool sound = true;
+    public int level = 3;
+    public int selected = 1;
+    public List<string> items = new() { "sword", "shield", "bow", "axe" };
+    public List<Hero> party = new();
+    public Dictionary<string, int> stats = new() { ["str"] = 5, ["dex"] = 7 };
+    public string Title => "Sir " + name;
+}
+
+/// A game's data source over a plain object, as the inspector assigns it to a DataBinding.
+public class HeroSource : MonoBehaviour, IDataSource
+{
+    public object data;
+    public DataPoint root => ReflectionExplorer.Build(data);
+}
+
+public abstract class BindingTest : LughTest
+{
+    protected readonly Hero hero = new();
+    protected readonly HeroSource source;
+
+    protected BindingTest()
+    {
+        source = new GameObject("Data").AddComponent<HeroSource>();
+        source.data = hero;
+    }
+
+    /// A binding to a member of the hero, with its source set as the inspector sets it.
+    protected DataBinding Binding(string path)
+    {
+        var binding = new DataBinding { path = path };
+        EngineHost.Set(binding, "_dataSource", new IDataSourceProxy { value = source });
+        return binding;
+    }
+
+    protected void Change<T>(string member, T value)
+    {
+        RaltaRix.ReflectionUtils.SetValue(hero, member, value);
+        DataBinder.I.Signal(hero, member);
+    }
+
+    /// An inactive object with a text, for a display to write into.
+    protected TMP_Text Text(string name, out GameObject go)
+    {
+        go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(false);
+        return go.AddComponent<TextMeshProUGUI>();
+    }
+}
