@@ -34,11 +34,11 @@ static partial class Program
         BuildCloth();
         BuildWater();
         BuildUi();
+        BuildGameUi();
     }
 
     static void Main()
     {
-        BuildScene();
         commands["frame"] = a =>
         {
             var dt = a.Length > 1 ? float.Parse(a[1], CultureInfo.InvariantCulture) : 1f / 60f;
@@ -63,7 +63,10 @@ static partial class Program
             var component = ComponentOf(a[0], a[1]);
             var method = component.GetType().GetMethods().FirstOrDefault(m => m.Name == a[2] && m.GetParameters().Length == a.Length - 3)
                 ?? throw new ArgumentException($"{a[1]} has no public method {a[2]} taking {a.Length - 3} argument(s)");
-            var args = method.GetParameters().Select((p, i) => EngineHost.Convert(a[3 + i], p.ParameterType)).ToArray();
+            // An object's name stands for its component of the parameter's type, as an inspector reference would.
+            var args = method.GetParameters().Select((p, i) => typeof(Component).IsAssignableFrom(p.ParameterType)
+                ? Named(a[3 + i]).GetComponent(p.ParameterType)
+                : EngineHost.Convert(a[3 + i], p.ParameterType)).ToArray();
             var result = method.Invoke(component, args);
             if (method.ReturnType != typeof(void)) Console.WriteLine($"{a[2]} returned {result}");
         };
@@ -72,6 +75,7 @@ static partial class Program
             if (!EngineHost.ContextMenu(Named(a[0]), string.Join(" ", a.Skip(1))))
                 Console.WriteLine($"{a[0]} has no menu item '{string.Join(" ", a.Skip(1))}'");
         };
+        BuildScene();
         Console.WriteLine("commands: " + string.Join(", ", commands.Keys.Append("quit")));
         afterCommand?.Invoke();
         string line;
