@@ -124,6 +124,25 @@ public class DisplayTests : BindingTest
     }
 
     [Fact]
+    public void ASetDisplayRefreshesItsWidgetSetOnANewPoint()
+    {
+        var go = new GameObject("Set", typeof(RectTransform));
+        go.SetActive(false);
+        var set = go.AddComponent<WidgetSet>();
+        var display = go.AddComponent<SetDisplay>();
+        EngineHost.Send(display, "Reset");
+        var refreshes = 0;
+        ((IWidgetSet)set).onRefresh += () => refreshes++;
+        go.SetActive(true);
+        refreshes = 0;
+
+        Assert.True(((IField)display).Set(ReflectionExplorer.Build(hero.items)));
+        Assert.False(((IField)display).Set(ReflectionExplorer.Build(hero.items)));
+        Assert.Equal(1, refreshes);
+        Assert.Equal(hero.items, display.root.Get());
+    }
+
+    [Fact]
     public void ASlotBarBuildsFilledAndEmptySlotsFromItsSize()
     {
         var go = new GameObject("Slots", typeof(RectTransform));
