@@ -36,7 +36,6 @@ namespace UnityEngine
 
         public int parameterCount => parameterList.Count;
         public AnimatorControllerParameter GetParameter(int index) => parameterList[index];
-        public AnimatorControllerParameter[] parameters => parameterList.ToArray();
 
         private float Get(int id) => values.TryGetValue(id, out var v) ? v : 0f;
         private void Set(int id, float value)
@@ -70,7 +69,6 @@ namespace UnityEngine
         public int shortNameHash { get; internal set; }
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
 
     public partial class Animator

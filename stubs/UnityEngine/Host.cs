@@ -13,7 +13,6 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        private static readonly List<GameObject> objects = new();
         private static readonly List<GameObject> roots = new();
         private static readonly List<Component> allComponents = new();
         private static readonly List<Object> destroyQueue = new();
@@ -26,12 +25,9 @@ namespace UnityEngine
         internal static event Action endOfFrame;
 
         internal static IEnumerable<GameObject> Roots() => roots.Where(g => !g.destroyed).ToList();
-        internal static IEnumerable<GameObject> AllObjects() => objects.Where(g => !g.destroyed).ToList();
-        internal static IEnumerable<Object> AllComponents() => allComponents.Where(c => !c.destroyed).Cast<Object>().Concat(assets.Where(a => !a.destroyed)).ToList();
 
         internal static void Register(GameObject go)
         {
-            objects.Add(go);
             roots.Add(go);
         }
 
@@ -43,7 +39,7 @@ namespace UnityEngine
 
         // ----- Host calls
 
-        /// Runs one frame: Start, Update, coroutines and next-frame awaitables, LateUpdate, end of frame, destroys.
+        /// Runs one frame: Start, Update, next-frame awaitables and coroutines, LateUpdate, end-of-frame awaitables, destroys.
         public static void Frame(float deltaTime = 1f / 60f)
         {
             Time.Advance(deltaTime);
@@ -59,12 +55,9 @@ namespace UnityEngine
             var next = nextFrame;
             nextFrame = null;
             next?.Invoke();
-            foreach (var routine in coroutines.ToList())
-                if (!routine.atEndOfFrame) routine.Tick();
+            foreach (var routine in coroutines.ToList()) routine.Tick();
             foreach (var b in LiveBehaviours())
                 if (b.started && b.live) Send(b, "LateUpdate");
-            foreach (var routine in coroutines.ToList())
-                if (routine.atEndOfFrame) routine.Tick();
             var end = endOfFrame;
             endOfFrame = null;
             end?.Invoke();
@@ -82,7 +75,6 @@ namespace UnityEngine
         {
             foreach (var root in Roots()) DestroyNow(root);
             foreach (var asset in assets.ToList()) DestroyNow(asset);
-            objects.Clear();
             roots.Clear();
             allComponents.Clear();
             assets.Clear();
@@ -390,7 +382,7 @@ namespace UnityEngine
         private static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map)
         {
             var types = source.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes;
-            var clone = new GameObject(source.name, types) { tag = source.tag, layer = source.layer };
+            var clone = new GameObject(source.name, types) { tag = source.tag };
             clone.SetActive(source.activeSelf);
             map[source] = clone;
             map[source.transform] = clone.transform;

@@ -49,10 +49,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
             => (T)EngineHost.Clone(original, parent, worldPositionStays);
         public static Object Instantiate(Object original) => EngineHost.Clone(original, null, false);
-
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object
-            => EngineHost.AllComponents().OfType<T>().Where(c => c is not Component comp || comp.gameObject.activeInHierarchy).ToArray();
     }
 
     public class ScriptableObject : Object
@@ -69,7 +65,6 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string tag) => go.CompareTag(tag);
         internal override string GetName() => go?.name;
         internal override void SetName(string value) => go.name = value;
 
@@ -125,7 +120,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutine(routine);
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
     }
 
     public class GameObject : Object
@@ -151,9 +145,7 @@ namespace UnityEngine
         public Transform transform => transformComponent;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public Scene scene => new(destroyed ? "" : "Scene");
-        public bool CompareTag(string value) => tag == value;
         public bool activeSelf => activeSelfState;
         public bool activeInHierarchy => !destroyed && activeSelfState && (transformComponent.parent == null || transformComponent.parent.gameObject.activeInHierarchy);
 
@@ -228,19 +220,6 @@ namespace UnityEngine
             results.Clear();
             results.AddRange(GetComponentsInParent<T>(includeInactive));
         }
-
-        /// Finds an active object by name, or by path from a root ("Root/Child").
-        public static GameObject Find(string name)
-        {
-            var parts = name.Split('/');
-            foreach (var root in EngineHost.Roots())
-            {
-                if (root.name != parts[0] || !root.activeInHierarchy) continue;
-                var found = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-                if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
-            }
-            return EngineHost.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
     }
 
     public class Transform : Component, IEnumerable
@@ -256,25 +235,12 @@ namespace UnityEngine
         internal virtual void SetLocalPosition(Vector3 value) => m_LocalPosition = value;
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => parentTransform == null ? EngineHost.Roots().ToList().IndexOf(gameObject) : parentTransform.children.IndexOf(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform == null) return;
-            var list = parentTransform.children;
-            list.Remove(this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -299,25 +265,10 @@ namespace UnityEngine
             set => m_LocalRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-
         public Vector3 lossyScale => parentTransform == null ? m_LocalScale : Vector3.Scale(parentTransform.lossyScale, m_LocalScale);
-
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
-        }
 
         public void SetParent(Transform p) => SetParent(p, true);
 

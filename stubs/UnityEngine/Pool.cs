@@ -19,8 +19,6 @@ namespace UnityEngine.Pool
             this.actionOnDestroy = actionOnDestroy;
         }
 
-        public int CountInactive => stack.Count;
-
         public T Get()
         {
             var item = stack.Count == 0 ? createFunc() : stack.Pop();

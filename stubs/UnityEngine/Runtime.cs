@@ -120,14 +120,11 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
         private readonly Stack<IEnumerator> stack = new();
         internal bool done;
-        internal bool atEndOfFrame;
         private object waitingOn;
         private float resumeAt;
         private int resumeFrame;
@@ -170,8 +167,7 @@ namespace UnityEngine
                     continue;
                 }
                 waitingOn = current;
-                resumeFrame = current is WaitForEndOfFrame ? Time.frameCount : Time.frameCount + 1;
-                atEndOfFrame = current is WaitForEndOfFrame;
+                resumeFrame = Time.frameCount + 1;
                 if (current is WaitForSeconds wait) resumeAt = Time.time + wait.seconds;
                 if (current is Coroutine c && c.done) continue;
                 return;

@@ -42,13 +42,6 @@ namespace UnityEngine.Playables
             if (wasPlaying) stopped?.Invoke(this);
         }
 
-        public void Pause()
-        {
-            state = PlayState.Paused;
-            graph.playing = false;
-            paused?.Invoke(this);
-        }
-
         public void Evaluate() => evaluatedTime = time;
 
         private void Update()
