@@ -209,7 +209,7 @@ public class ShallowWaterTests : EngineTest
         Assert.Equal(new[] { ("kernel 0", 32, 32, 7), ("kernel 0", 32, 32, 7) }, Buffer.Dispatches.ToArray());
         Assert.Contains(Buffer.commands, c => c.text == "kernel 0._Crest_Texture = BakedLevel");
         Assert.Contains(Buffer.commands, c => c.text == "kernel 0._Crest_Texture = BakedFlow");
-        Assert.Contains(Buffer.commands, c => c.text == "LevelTexture keyword d_CatmullRom = False");
+        Assert.Contains(Buffer.commands, c => c.text == "LevelTexture keyword LevelTextureCatmullRom = False");
     }
 
     [Fact]

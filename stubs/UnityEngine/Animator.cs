@@ -77,9 +77,6 @@ namespace UnityEngine
 
         public bool keepAnimatorStateOnDisable { get; set; }
 
-        /// Host: the length in seconds of the states the controller plays.
-        public float stateLength { get => state.length; set => state.length = value; }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
         public bool IsInTransition(int layerIndex) => false;
 

@@ -21,7 +21,6 @@ namespace UnityEngine.Events
         private readonly List<TAction> listeners = new();
         public void AddListener(TAction call) => listeners.Add(call);
         public void RemoveListener(TAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         protected void Each(Action<TAction> call)
         {
             foreach (var listener in listeners.ToArray()) call(listener);

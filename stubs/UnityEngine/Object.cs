@@ -21,7 +21,6 @@ namespace UnityEngine
         internal virtual string GetName() => objectName;
         internal virtual void SetName(string value) => objectName = value;
 
-        public int GetInstanceID() => instanceId;
         public HideFlags hideFlags { get; set; }
 
         /// Unity's null: a destroyed object compares equal to null.

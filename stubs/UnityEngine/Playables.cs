@@ -49,9 +49,6 @@ namespace UnityEngine.Playables
     {
         internal List<Node> nodes;
         public static PlayableGraph Create(string name = null) => new() { nodes = new List<Node>() };
-        public int GetPlayableCount() => nodes.FindAll(n => !n.destroyed).Count;
-        public void Connect<U, V>(U source, int sourceOutputPort, V destination, int destinationInputPort) where U : struct, IPlayable where V : struct, IPlayable
-            => destination.ConnectInput(destinationInputPort, source, sourceOutputPort);
         public void Destroy() { foreach (var n in nodes) n.destroyed = true; }
     }
 

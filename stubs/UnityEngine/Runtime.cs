@@ -274,7 +274,6 @@ namespace UnityEngine
             Awaitable.inner.Complete();
         }
 
-        public void SetCanceled() => Awaitable.inner.Cancel();
         public void SetException(Exception exception) => Awaitable.inner.Complete(exception);
     }
 

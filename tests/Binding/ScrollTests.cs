@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Splines;
 using Xunit;
 
-public class ScrollTests : WidgetSetTests
+public class ScrollTests : BindingTest
 {
     LughListScroller scroller;
     RectTransform viewport;

@@ -1,44 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
 using RaltaRix.Lugh;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
 public class WidgetSetTests : BindingTest
 {
-    /// An item view: a text with a string display, and no field map.
-    protected static RectTransform ItemPrefab(float height = 100)
-    {
-        var prefab = new GameObject("Item", typeof(RectTransform));
-        prefab.SetActive(false);
-        var display = prefab.AddComponent<StringDisplay>();
-        display.text = prefab.AddComponent<TextMeshProUGUI>();
-        var rt = (RectTransform)prefab.transform;
-        rt.sizeDelta = new Vector2(200, height);
-        return rt;
-    }
-
-    protected static string TextOf(RectTransform widget) => widget.GetComponent<TMP_Text>().text;
-
     class AlphabeticalWithoutAxes : IDataFilter
     {
         public bool isSorted => true;
         public bool isFiltered => true;
         public int Compare(DataPoint a, DataPoint b) => string.CompareOrdinal(a.Get<string>(), b.Get<string>());
         public bool Filter(DataPoint x) => x.Get<string>() != "axe";
-    }
-
-    protected WidgetSet PooledItems(string path = "items")
-    {
-        var go = new GameObject("Set", typeof(RectTransform));
-        go.SetActive(false);
-        var set = go.AddComponent<WidgetSet>();
-        set.source = WidgetSet.Source.POOLED;
-        set.prefab = ItemPrefab();
-        set.itemBinding = Binding(path);
-        go.SetActive(true);
-        return set;
     }
 
     [Fact]

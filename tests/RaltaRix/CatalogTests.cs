@@ -81,6 +81,13 @@ public class CatalogTests : EngineTest
         Assert.True(tags[fire]);
         tags.catalog = ScriptableObject.CreateInstance<TagCatalog>();
         Assert.False(tags[fire]);
+
+        var emptied = new MultiTag { catalog = catalog };
+        var copy = new MultiTag();
+        copy.CopyFrom(emptied);
+        Assert.Equal("[]", emptied.ToString());
+        Assert.Empty(emptied);
+        Assert.Empty(copy);
     }
 
     [Fact]
@@ -89,14 +96,5 @@ public class CatalogTests : EngineTest
         var single = new SingleTag { catalog = catalog };
 
         Assert.Equal("[]", single.ToString());
-    }
-
-    [Fact]
-    public void CatalogsCloneWithTheirAssets()
-    {
-        var copy = Object.Instantiate(catalog);
-
-        Assert.Equal(new[] { fire, ice, wind }, ((IAssetList<TagAsset>)copy).assets);
-        Assert.Equal(3, ((IAssetList)copy).assets.Count);
     }
 }

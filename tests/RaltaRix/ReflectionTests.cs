@@ -16,6 +16,8 @@ public class ReflectionTests
     [Mark(tag = "plugin")] public class Marked { [Mark(tag = "static")] static void Run() { } }
     public abstract class AbstractThing { }
     public class Concrete : AbstractThing { }
+    public class Titled { public virtual string Title { get; set; } }
+    public class Retitled : Titled { public override string Title { get; set; } }
 
     [Fact]
     public void TypeContractsAndPluginDiscovery()
@@ -72,6 +74,8 @@ public class ReflectionTests
         Assert.Equal(new[] { "counter", "shared" }, statics.Select(f => f.Name).OrderBy(n => n));
         Assert.Equal(new[] { "baseField", "own" }, instance.Select(f => f.Name).OrderBy(n => n));
         Assert.Equal(new[] { "BaseProp" }, properties.Select(p => p.Name));
+        var overridden = typeof(Retitled).GetAllProperties(BindingFlags.Instance | BindingFlags.Public);
+        Assert.Equal(typeof(Retitled), Assert.Single(overridden).DeclaringType);
     }
 
     [Fact]

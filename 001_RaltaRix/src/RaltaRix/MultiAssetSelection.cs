@@ -64,7 +64,7 @@ namespace RaltaRix
             // Setting a different catalog clears the selection first, so the copy comes after it.
             catalog = source.catalog;
             selection.Clear();
-            selection.AddRange(source._selection);
+            selection.AddRange(source.selection);
         }
         
         /// <summary>
@@ -76,7 +76,7 @@ namespace RaltaRix
             // Goes around SetCatalog, so the existing selection is not cleared before the copy.
             _catalog.unsafeValue = source._catalog.unsafeValue;
             selection.Clear();
-            selection.AddRange(source._selection);
+            selection.AddRange(source.selection);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace RaltaRix
         public override string ToString()
         {
             var ret = "[";
-            foreach (var asset in _selection)
+            foreach (var asset in selection)
                 ret += (ret.Length == 1 ? "" : " ") + asset.name;
             ret += "]";
             return ret;
@@ -234,7 +234,7 @@ namespace RaltaRix
 
         public IEnumerator<UnityEngine.Object> GetEnumerator()
         {
-            foreach(var asset in _selection)
+            foreach(var asset in selection)
                 yield return asset;
         }
 

@@ -328,8 +328,7 @@ namespace RaltaRix
 
         public static IReadOnlyList<FieldInfo> GetAllFields(this Type type, BindingFlags bindingFlags, bool cache = true)
         {
-            // The cache is keyed by type only, so a later call with other binding flags gets the
-            // first cached list.
+            // The cache is keyed by type and binding flags.
             if(fieldCache.TryGetValue((type, bindingFlags), out var start))
                 return start;
 
@@ -362,7 +361,8 @@ namespace RaltaRix
             for (var it = type; it != null; it = it.BaseType)
             {
                 var f = it.GetProperties(bindingFlags | BindingFlags.DeclaredOnly);
-                propertyBuffer.AddRange(f);
+                // An overridden property is listed once, at its most derived level.
+                propertyBuffer.AddRange(f.Where(p => !propertyBuffer.Exists(q => q.Name == p.Name)).ToArray());
             }
             var q = propertyBuffer.ToList();
             

@@ -19,7 +19,7 @@ namespace ValbeBex.Crest
 
         public sealed class ShaderAssets
         {
-            public Shader _ShallowWaterSimulationVisualizer = Shader.Find("Hidden/Crest/Debug/Shallow Water Simulation Visualizer");
+            public Shader _ShallowWaterSimulationVisualizer = Shader.Find("ShallowWaterSimulationVisualizer");
         }
 
         public sealed class KeywordSet
@@ -31,7 +31,7 @@ namespace ValbeBex.Crest
         public ShaderAssets Shaders { get; } = new();
         public KeywordSet Keywords { get; private set; }
 
-        void Awake() => Keywords = new KeywordSet { LevelTextureCatmullRom = new LocalKeyword(Compute._LevelTexture, "d_CatmullRom") };
+        void Awake() => Keywords = new KeywordSet { LevelTextureCatmullRom = new LocalKeyword(Compute._LevelTexture, "LevelTextureCatmullRom") };
     }
 
     public static class Helpers

@@ -50,9 +50,9 @@ namespace ValbeBex.Crest
 
         public void ReportMaximumDisplacement(float horizontal, float vertical, float verticalFromWaves)
         {
-            MaximumHorizontalDisplacement += horizontal;
-            MaximumVerticalDisplacement += vertical;
-            MaximumVerticalDisplacementFromWaves += verticalFromWaves;
+            MaximumHorizontalDisplacement = Mathf.Max(MaximumHorizontalDisplacement, horizontal);
+            MaximumVerticalDisplacement = Mathf.Max(MaximumVerticalDisplacement, vertical);
+            MaximumVerticalDisplacementFromWaves = Mathf.Max(MaximumVerticalDisplacementFromWaves, verticalFromWaves);
         }
 
         void LateUpdate()
