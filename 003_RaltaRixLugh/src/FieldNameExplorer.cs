@@ -19,16 +19,16 @@ namespace RaltaRix.Lugh
         }
 
         /// <summary>
-        /// The null key is the widget's own field; another key names a child holding the field.
+        /// Only the null key is known: it is the widget's own field.
         /// </summary>
         public DataPoint Key(object pointer, string key, DataPoint parent)
         {
-            if (!(pointer is Transform widget))
+            if (key != null || !(pointer is Transform widget))
             {
                 return DataPoint.INVALID;
             }
 
-            var field = (key == null ? widget : widget.Find(key))?.GetComponent<IField>();
+            var field = widget.GetComponent<IField>();
             return field == null ? DataPoint.INVALID : new DataPoint(field, this, parent, key);
         }
 

@@ -104,9 +104,6 @@ namespace RaltaRix.Lugh {
 
 			var value = this.GetGamepadAxisRaw(mapping.input);
 			var prev  = this.analogBtnHistory.ForceGet(mapping.input, value);
-			// An axis that has not moved yields no press, no release and not held, even while held
-			// past the threshold.
-			if (Mathf.Abs(value - prev) < 0.001f) { return (true, false, false); }
 			if (mapping.positiveAction == action) { return (true, prev > mapping.threshold, value > mapping.threshold); }
 			return (true, prev < -mapping.threshold, value < -mapping.threshold);
 		}

@@ -69,6 +69,8 @@ namespace RaltaRix.Lugh
         protected void OnDisable()
         {
             LughSystem.UnsubscribeAll(this);
+            interactableLock.Release();
+            selectableLock.Release();
         }
 
         bool ILughEventHandler<LughActionBroadcast>.Handle(LughActionBroadcast eventData)

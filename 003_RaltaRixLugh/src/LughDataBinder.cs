@@ -81,6 +81,7 @@ namespace RaltaRix.Lugh
       
       foreach (string key in widgetDataPoint.Keys())
       {
+        if (!widgetDataPoint[key].isValid) continue;
         Free(widgetDataPoint[key]);
       }
       DataPoint defaultDataPoint = widgetDataPoint[null];
@@ -201,6 +202,7 @@ namespace RaltaRix.Lugh
     /// </summary>
     public void Signal(DataPoint changed)
     {
+      if (!changed.isValid) return;
       EndPoint point = changed;
       if (!point.isValid) return;
 

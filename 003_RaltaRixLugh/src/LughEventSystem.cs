@@ -129,6 +129,7 @@ namespace RaltaRix.Lugh
                 canClaimControl &= !(module is MonoBehaviour _behavior) || 
                                    (_behavior.enabled && _behavior.gameObject.activeInHierarchy);
                 canClaimControl &= module.IsSupported();
+                canClaimControl &= !module.IsCancelled();
 
                 // The first module able to take control becomes the fallback, whether or not it
                 // asked for control.

@@ -40,7 +40,8 @@ namespace RaltaRix.Lugh
 
         private void SetSelected(int idx)
         {
-            widgetSet[idx][fieldKey].Set(true);
+            for (int i = 0; i < widgetSet.count; ++i)
+                widgetSet[i][fieldKey].Set(i == idx);
         }
 
         private int GetSelected()

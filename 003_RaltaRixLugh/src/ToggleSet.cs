@@ -205,7 +205,7 @@ namespace RaltaRix.Lugh
 		{
 			if(Get(index) == value) return;
 			if(TryFind(index, out var widget))
-				widget.Set(value);
+				widget.Try(value);
 			else if(ApplyInternal(index, ref value)) 
 				Force(index, value);
 		}

@@ -101,6 +101,23 @@ public class BinderTests : BindingTest
     }
 
     [Fact]
+    public void AFieldMapWithAMappingLeftUnassignedLetsGoWhenDisabled()
+    {
+        var card = Card(out _, out var speed);
+        var map = card.GetComponent<FieldMap>();
+        map.staticBinding = Binding("");
+        var unassigned = new FloatDisplayMapping();
+        EngineHost.Set(unassigned, "_key", "maxHp");
+        EngineHost.Set(unassigned, "_field", new IFloatDisplayProxy());
+        map.mappings.Add(unassigned);
+        card.SetActive(true);
+
+        card.SetActive(false);
+        Change("speed", 4f);
+        Assert.Equal("1.5", speed.text);
+    }
+
+    [Fact]
     public void TheBinderLinksMirrorsAndCallsBack()
     {
         var hp = ReflectionExplorer.Build(hero, "hp");
@@ -123,6 +140,7 @@ public class BinderTests : BindingTest
         Change("name", "Eda");
         Assert.Equal(1, levelCalls);
 
+        DataBinder.I.Signal(hero, "");
         DataBinder.I.Free(hp, OnHp);
         DataBinder.I.Free(maxHp);
         Change("hp", 10);

@@ -121,6 +121,8 @@ public class DisplayTests : BindingTest
         Assert.Equal(1.5f / 40, go.GetComponent<Image>().fillAmount);
         ((IField)bar).Set(ReflectionExplorer.Build(hero, "hp"));
         Assert.Equal(0.75f, go.GetComponent<Image>().fillAmount);
+        ((IField)bar).Set(DataPoint.INVALID);
+        Assert.Equal(0f, go.GetComponent<Image>().fillAmount);
     }
 
     [Fact]

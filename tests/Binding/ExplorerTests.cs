@@ -52,6 +52,9 @@ public class ExplorerTests : BindingTest
         Assert.True(point.isContainer);
         Assert.Empty(point.Keys());
         Assert.True(point[null].isLiteral);
+        Text("Child", out var child).transform.SetParent(go.transform);
+        child.AddComponent<StringDisplay>();
+        Assert.False(point["Child"].isValid);
 
         DataBinder.I.Bind(widget, ReflectionExplorer.Build(hero, "name"));
         Assert.Equal("Ayla", text.text);

@@ -76,6 +76,7 @@ public class ButtonTests : LughTest
         holdable.completion = 0.5f;
         holdable.useDelay = true;
         holdable.delay = 0.1f;
+        holdable.useSetState = true;
         holdable.onHold.AddListener(() => log.Add("hold"));
         holdable.onComplete.AddListener(() => log.Add("complete"));
         holdable.onCancel.AddListener(() => log.Add("cancel"));
@@ -95,7 +96,9 @@ public class ButtonTests : LughTest
 
         log.Clear();
         Press("Submit", 45);
+        Assert.True(button.GetState("held"));
         Release("Submit");
         Assert.Equal(new[] { "hold", "complete", "release" }, log.Where(l => l is "hold" or "complete" or "cancel" or "release"));
+        Assert.False(button.GetState("held"));
     }
 }

@@ -78,6 +78,8 @@ public class GroupTests : LughTest
         Assert.Equal(new[] { true, false, false }, Values);
         toggles[0].Try(false);
         Assert.Equal(new[] { true, false, false }, Values);
+        set.Deselect(0);
+        Assert.Equal(new[] { true, false, false }, Values);
         Assert.Equal(0, set.Selection());
     }
 
@@ -126,14 +128,13 @@ public class GroupTests : LughTest
 
         tabs.Prev();
         Assert.Equal(new[] { true, false, false }, Values);
+        tabs.Next();
+        Assert.Equal(new[] { false, true, false }, Values);
+        tabs.Next();
+        Assert.Equal(new[] { false, false, true }, Values);
         tabs.rollover = true;
-        toggles[0].Set(false);
-        toggles[1].Set(true);
         tabs.Next();
-        Assert.True(toggles[2].value);
-        toggles[1].Set(false);
-        tabs.Next();
-        Assert.True(toggles[0].value);
+        Assert.Equal(new[] { true, false, false }, Values);
     }
 
     [Fact]

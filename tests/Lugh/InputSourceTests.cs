@@ -32,7 +32,7 @@ public class InputSourceTests : LughTest
         EngineHost.Frame();
         Assert.Equal("Submit:U Cancel: Fire:U Back:DH", read);
         EngineHost.Frame();
-        Assert.Equal("Submit: Cancel: Fire: Back:", read);
+        Assert.Equal("Submit: Cancel: Fire: Back:H", read);
     }
 
     [Fact]

@@ -75,6 +75,10 @@ public class ShortcutTests : LughTest
         UseMouse();
         Assert.False(shortcut.shortcutVisual.activeSelf);
         Assert.False(button.selectionLock.locked);
+
+        UseGamepad();
+        go.SetActive(false);
+        Assert.False(button.selectionLock.locked);
     }
 
     [Fact]

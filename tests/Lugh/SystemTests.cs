@@ -60,6 +60,14 @@ public class SystemTests : LughTest
         EngineHost.Frame();
         Assert.Same(gamepad, system.activeModule);
         Assert.Same(((ILughInputModule)gamepad).controlScheme, schemes[^1]);
+
+        Cursor.lockState = CursorLockMode.Locked;
+        Input.SetAxis("Horizontal", 1);
+        EngineHost.Frames(3);
+        var switches = schemes.Count;
+        EngineHost.Frames(3);
+        Assert.Null(system.activeModule);
+        Assert.Equal(switches, schemes.Count);
     }
 
     [Fact]

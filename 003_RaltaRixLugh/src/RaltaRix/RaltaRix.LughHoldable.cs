@@ -157,12 +157,10 @@ namespace RaltaRix
 
                 // Cancel only if there is input held and completion was started already (showing semi-progress)
                 if (useCompletion && completionTimer > 0.0f)
-                {
                     onCancel.Invoke();
 
-                    if (useSetState)
-                        this.interactable.SetState(setState, false);
-                }
+                if (useSetState)
+                    this.interactable.SetState(setState, false);
 
                 // Reset so the next press starts from zero progress.
                 this.completionTimer = 0.0f;

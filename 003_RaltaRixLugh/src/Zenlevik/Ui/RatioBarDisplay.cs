@@ -16,11 +16,11 @@ namespace Zenlevik.Ui
 
         /// <summary>
         /// Data points are read as numbers and converted to float, so int bindings also pass
-        /// through here.
+        /// through here. An invalid point reads 0.
         /// </summary>
         bool RaltaRix.Lugh.IField.Set(RaltaRix.Lugh.DataPoint point)
         {
-            return Set(System.Convert.ToSingle(point.Get()));
+            return Set(point.isValid ? System.Convert.ToSingle(point.Get()) : 0f);
         }
 
         public bool Set(float value)
