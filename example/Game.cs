@@ -1,7 +1,7 @@
 // 003: the game's side of data binding. A game supplies its data: here a plain object, reached through a data
 // source component that the UI's bindings name, as the inspector would assign it. The UI shows a panel of the
-// hero's data, a level rollover and a sound toggle that write back to it, a scrolling list of its items and two
-// pages that swap.
+// hero's data, a level rollover and a sound toggle that write back to it, a scrolling list of its items, two
+// pages that swap, and DataTest over the game's save.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +27,21 @@ public class GameData : MonoBehaviour, IDataSource
 {
     public GameState state = new();
     public DataPoint root => ReflectionExplorer.Build(state);
+}
+
+/// The game's save, which DataTest reads and writes.
+public class GameSave
+{
+    public List<string> maps = new() { "north", "south" };
+    public int saveIdx = 2;
+}
+
+/// The game's flat data source over its save: its own name is the save (the root), each member's name a key.
+public class SaveData : RaltaRix.Lugh.Binding.FlatDataSource
+{
+    public GameSave save = new();
+    protected override (object accessor, string memberName) GetAccessor(string key)
+        => key == name ? (save, null) : typeof(GameSave).GetField(key) != null ? (save, key) : (null, null);
 }
 
 static partial class Program
@@ -96,7 +111,7 @@ static partial class Program
         rollover.dataSource = Bound("level");
         rollover.control = Control<LughButton>("LevelButton", new Vector2(-600, 50));
         rolloverObject.SetActive(true);
-        var sound = Make("SoundToggle", null, typeof(RectTransform));
+        var sound = UiObject("SoundToggle", canvas.transform, new Vector2(0, -200), new Vector2(200, 50), typeof(Image)).gameObject;
         sound.SetActive(false);
         var soundToggle = sound.AddComponent<LughToggle>();
         var binder = sound.AddComponent<FieldBinder>();
@@ -134,6 +149,13 @@ static partial class Program
             page.SetActive(true);
         }
         pages.InstantSwapTo(Named("PageA").GetComponent<LughPanel>());
+
+        // DataTest reads and writes the save through its two sources.
+        var saveData = ScriptableObject.CreateInstance<SaveData>();
+        saveData.name = "Save";
+        var dataTest = Make("DataTest").AddComponent<DataTest>();
+        dataTest._source01.value = saveData;
+        dataTest._source02.value = saveData;
 
         commands["data"] = a =>
         {

@@ -9,6 +9,8 @@ using UnityEngine;
 static partial class Program
 {
     static readonly Dictionary<string, GameObject> objects = new();
+    /// Assets that the scene's objects reference, by name, as the project window lists them.
+    static readonly Dictionary<string, UnityEngine.Object> assets = new();
     static readonly Dictionary<string, Action<string[]>> commands = new();
     /// Runs after each command: prints what changed in the parts' state.
     static event Action afterCommand;
@@ -27,12 +29,17 @@ static partial class Program
     static Component ComponentOf(string name, string type)
         => Named(name).GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == type) ?? throw new ArgumentException($"{name} has no {type}");
 
+    /// A registered asset of that type, or else the object's component.
+    static UnityEngine.Object Target(string name, string type)
+        => assets.TryGetValue(name, out var asset) && asset.GetType().Name == type ? asset : ComponentOf(name, type);
+
     static void BuildScene()
     {
         // 001: the expression evaluator's test component.
         Make("Test").AddComponent<Test>();
         BuildCloth();
         BuildWater();
+        BuildReflections();
         BuildUi();
         BuildGameUi();
     }
@@ -57,10 +64,10 @@ static partial class Program
         commands["mouseup"] = a => Input.SetButton("Fire1", false);
         commands["scroll"] = a => Input.Scroll(new Vector2(0, float.Parse(a[0], CultureInfo.InvariantCulture)));
         commands["active"] = a => Named(a[0]).SetActive(a[1] == "on");
-        commands["set"] = a => EngineHost.Set(ComponentOf(a[0], a[1]), a[2], string.Join(" ", a.Skip(3)));
+        commands["set"] = a => EngineHost.Set(Target(a[0], a[1]), a[2], string.Join(" ", a.Skip(3)));
         commands["call"] = a =>
         {
-            var component = ComponentOf(a[0], a[1]);
+            var component = Target(a[0], a[1]);
             var method = component.GetType().GetMethods().FirstOrDefault(m => m.Name == a[2] && m.GetParameters().Length == a.Length - 3)
                 ?? throw new ArgumentException($"{a[1]} has no public method {a[2]} taking {a.Length - 3} argument(s)");
             // An object's name stands for its component of the parameter's type, as an inspector reference would.
