@@ -81,8 +81,9 @@ namespace RaltaRix.Lugh
       
       foreach (string key in widgetDataPoint.Keys())
       {
-        if (!widgetDataPoint[key].isValid) continue;
-        Free(widgetDataPoint[key]);
+        DataPoint fieldDataPoint = widgetDataPoint[key];
+        if (!fieldDataPoint.isValid) continue;
+        Free(fieldDataPoint);
       }
       DataPoint defaultDataPoint = widgetDataPoint[null];
       if (!defaultDataPoint.isValid) return;
