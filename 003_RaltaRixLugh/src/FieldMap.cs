@@ -130,7 +130,7 @@ namespace RaltaRix.Lugh
       
       foreach (IFieldMapping fieldMapping in mappings)
       {
-        DataPoint fieldDataPoint = new DataPoint(fieldMapping.field, FieldMapExplorer.I, entryDataPoint);
+        DataPoint fieldDataPoint = fieldMapping.field == null ? DataPoint.INVALID : new DataPoint(fieldMapping.field, FieldMapExplorer.I, entryDataPoint);
         DataPoint providerDataPoint = point[fieldMapping.key];
 
         if (!fieldDataPoint.isValid) continue;

@@ -38,30 +38,6 @@ public class BinderTests : BindingTest
         Assert.Equal("2.25", text.text);
     }
 
-    GameObject Card(out TMPro.TMP_Text name, out TMPro.TMP_Text speed)
-    {
-        var card = new GameObject("Card", typeof(RectTransform));
-        card.SetActive(false);
-        name = Text("Name", out var nameObject);
-        nameObject.transform.SetParent(card.transform);
-        nameObject.AddComponent<StringDisplay>().text = name;
-        nameObject.SetActive(true);
-        speed = Text("Speed", out var speedObject);
-        speedObject.transform.SetParent(card.transform);
-        speedObject.AddComponent<FloatDisplay>().text = speed;
-        speedObject.SetActive(true);
-        var map = card.AddComponent<FieldMap>();
-        var nameMapping = new StringDisplayMapping();
-        EngineHost.Set(nameMapping, "_key", "name");
-        EngineHost.Set(nameMapping, "_field", new IStringDisplayProxy { value = nameObject.GetComponent<StringDisplay>() });
-        var speedMapping = new FloatDisplayMapping();
-        EngineHost.Set(speedMapping, "_key", "speed");
-        EngineHost.Set(speedMapping, "_field", new IFloatDisplayProxy { value = speedObject.GetComponent<FloatDisplay>() });
-        map.mappings.Add(nameMapping);
-        map.mappings.Add(speedMapping);
-        return card;
-    }
-
     [Fact]
     public void AWidgetBinderFillsTheFieldMapAndLetsGoWhenDisabled()
     {
@@ -106,10 +82,7 @@ public class BinderTests : BindingTest
         var card = Card(out _, out var speed);
         var map = card.GetComponent<FieldMap>();
         map.staticBinding = Binding("");
-        var unassigned = new FloatDisplayMapping();
-        EngineHost.Set(unassigned, "_key", "maxHp");
-        EngineHost.Set(unassigned, "_field", new IFloatDisplayProxy());
-        map.mappings.Add(unassigned);
+        AddUnassignedMapping(map, "maxHp");
         card.SetActive(true);
 
         card.SetActive(false);

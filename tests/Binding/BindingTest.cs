@@ -59,6 +59,40 @@ public abstract class BindingTest : LughTest
         return go.AddComponent<TextMeshProUGUI>();
     }
 
+    /// A card: a field map over a name and a speed display, for a hero.
+    protected GameObject Card(out TMPro.TMP_Text name, out TMPro.TMP_Text speed)
+    {
+        var card = new GameObject("Card", typeof(RectTransform));
+        card.SetActive(false);
+        name = Text("Name", out var nameObject);
+        nameObject.transform.SetParent(card.transform);
+        nameObject.AddComponent<StringDisplay>().text = name;
+        nameObject.SetActive(true);
+        speed = Text("Speed", out var speedObject);
+        speedObject.transform.SetParent(card.transform);
+        speedObject.AddComponent<FloatDisplay>().text = speed;
+        speedObject.SetActive(true);
+        var map = card.AddComponent<FieldMap>();
+        var nameMapping = new StringDisplayMapping();
+        EngineHost.Set(nameMapping, "_key", "name");
+        EngineHost.Set(nameMapping, "_field", new IStringDisplayProxy { value = nameObject.GetComponent<StringDisplay>() });
+        var speedMapping = new FloatDisplayMapping();
+        EngineHost.Set(speedMapping, "_key", "speed");
+        EngineHost.Set(speedMapping, "_field", new IFloatDisplayProxy { value = speedObject.GetComponent<FloatDisplay>() });
+        map.mappings.Add(nameMapping);
+        map.mappings.Add(speedMapping);
+        return card;
+    }
+
+    /// Adds a mapping to the map whose field is left empty, as in an inspector not filled in.
+    protected static void AddUnassignedMapping(FieldMap map, string key)
+    {
+        var unassigned = new FloatDisplayMapping();
+        EngineHost.Set(unassigned, "_key", key);
+        EngineHost.Set(unassigned, "_field", new IFloatDisplayProxy());
+        map.mappings.Add(unassigned);
+    }
+
     /// An item view: a text with a string display, and no field map.
     protected static RectTransform ItemPrefab(float height = 100)
     {

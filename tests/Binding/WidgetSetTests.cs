@@ -80,6 +80,28 @@ public class WidgetSetTests : BindingTest
         Assert.Equal("spear", TextOf(again));
     }
 
+    [Fact]
+    public void AStaticSetFillsFieldMapViewsPastAnUnassignedMapping()
+    {
+        hero.party.Add(new Hero { name = "Bram" });
+        hero.party.Add(new Hero { name = "Cai" });
+        var go = new GameObject("Set", typeof(RectTransform));
+        go.SetActive(false);
+        var set = go.AddComponent<WidgetSet>();
+        var names = new List<TMPro.TMP_Text>();
+        for (var i = 0; i < 2; i++)
+        {
+            var card = Card(out var name, out _);
+            AddUnassignedMapping(card.GetComponent<FieldMap>(), "maxHp");
+            card.SetActive(true);
+            Serialized<List<RectTransform>>(set, "_toggles").Add((RectTransform)card.transform);
+            names.Add(name);
+        }
+        set.itemBinding = Binding("party");
+        go.SetActive(true);
+        Assert.Equal(new[] { "Bram", "Cai" }, names.Select(n => n.text));
+    }
+
     /// A selection kept in a list of bools, set up on each widget the set requests.
     class Checks : ISetBinding<bool>
     {
