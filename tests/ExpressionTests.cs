@@ -25,6 +25,9 @@ public class ExpressionTests : EngineTest
     [InlineData("dead != false", false)]
     [InlineData("unknown", false)]
     [InlineData("isAlive && !dead && lives <= 3", true)]
+    [InlineData("speed > 2", true)]
+    [InlineData("health == 100 && lives < 3.5", true)]
+    [InlineData("speed == lives && health > speed && dead != isAlive", true)]
     public void EvaluatesAgainstVariables(string expression, bool expected)
     {
         var evaluator = new ExpressionEvaluatorImpl();

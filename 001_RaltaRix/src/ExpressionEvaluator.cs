@@ -139,6 +139,14 @@ public abstract class ExpressionEvaluator
       if (left.Type == AstNodeType.StringLiteral && right.Type == AstNodeType.StringLiteral)
          return left.StringValue == right.StringValue;
 
+      if (left.Type == AstNodeType.Variable && right.Type == AstNodeType.Variable &&
+          TryGetBool(left.Name, out bool bVarLeft) && TryGetBool(right.Name, out bool bVarRight))
+         return bVarLeft == bVarRight;
+
+      // Mixed numbers: a float against an int, or one variable against another
+      if (TryGetNumber(left, out double nLeft) && TryGetNumber(right, out double nRight))
+         return nLeft == nRight;
+
       return false;
    }
 
@@ -178,6 +186,10 @@ public abstract class ExpressionEvaluator
 
       if (left.Type == AstNodeType.IntLiteral && right.Type == AstNodeType.IntLiteral)
          return left.IntValue > right.IntValue;
+
+      // Mixed numbers: a float against an int, or one variable against another
+      if (TryGetNumber(left, out double nLeft) && TryGetNumber(right, out double nRight))
+         return nLeft > nRight;
 
       return false;
    }
@@ -219,6 +231,10 @@ public abstract class ExpressionEvaluator
       if (left.Type == AstNodeType.IntLiteral && right.Type == AstNodeType.IntLiteral)
          return left.IntValue < right.IntValue;
 
+      // Mixed numbers: a float against an int, or one variable against another
+      if (TryGetNumber(left, out double nLeft) && TryGetNumber(right, out double nRight))
+         return nLeft < nRight;
+
       return false;
    }
 
@@ -259,6 +275,10 @@ public abstract class ExpressionEvaluator
       if (left.Type == AstNodeType.IntLiteral && right.Type == AstNodeType.IntLiteral)
          return left.IntValue >= right.IntValue;
 
+      // Mixed numbers: a float against an int, or one variable against another
+      if (TryGetNumber(left, out double nLeft) && TryGetNumber(right, out double nRight))
+         return nLeft >= nRight;
+
       return false;
    }
 
@@ -298,6 +318,31 @@ public abstract class ExpressionEvaluator
 
       if (left.Type == AstNodeType.IntLiteral && right.Type == AstNodeType.IntLiteral)
          return left.IntValue <= right.IntValue;
+
+      // Mixed numbers: a float against an int, or one variable against another
+      if (TryGetNumber(left, out double nLeft) && TryGetNumber(right, out double nRight))
+         return nLeft <= nRight;
+
+      return false;
+   }
+
+   private bool TryGetNumber(AstNode node, out double value)
+   {
+      value = node.Type == AstNodeType.FloatLiteral ? node.FloatValue : node.IntValue;
+      if (node.Type == AstNodeType.FloatLiteral || node.Type == AstNodeType.IntLiteral)
+         return true;
+
+      if (node.Type == AstNodeType.Variable && TryGetFloat(node.Name, out float fValue))
+      {
+         value = fValue;
+         return true;
+      }
+
+      if (node.Type == AstNodeType.Variable && TryGetInt(node.Name, out int iValue))
+      {
+         value = iValue;
+         return true;
+      }
 
       return false;
    }

@@ -17,7 +17,10 @@ public class ExpressionParser
 
    public int Parse()
    {
-      return ParseExpression();
+      var root = ParseExpression();
+      if (_tokens[_tokenIndex].Type != TokenType.End)
+         throw new Exception($"Unexpected token: {_tokens[_tokenIndex].Type}");
+      return root;
    }
 
    private int ParseExpression()

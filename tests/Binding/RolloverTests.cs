@@ -26,7 +26,7 @@ public class RolloverTests : BindingTest
         var rollover = go.AddComponent<FloatRollover>();
         EngineHost.Set(rollover, "_display", new IFloatDisplayProxy { value = display });
         rollover.control = control;
-        rollover.subControls.Add(sub);
+        rollover.subControls = new ILughInteractableProxy.IList { sub };
         rollover.minValue = 0;
         rollover.maxValue = 2;
         rollover.step = 0.5f;

@@ -51,6 +51,9 @@ public class EngineUtilTests : EngineTest
         idle.SetActive(true);
         sleeping.SetTriggerSafe("Open");
         Assert.True(sleeping.GetBool("Open"));
+        idle.SetActive(false);
+        sleeping.ResetTriggerSafe("Open");
+        Assert.True(sleeping.GetBool("Open"));
     }
 
     [Fact]

@@ -18,6 +18,7 @@ public class MathTests
         Near(0.5f, MathfX.Remap01(15, 10, 20));
         Near(30f, MathfX.Remap(2, new Vector2(0, 1), new Vector2(10, 20), false));
         Near(3f, MathfX.Remap(7, 7, 7, 3, 9));
+        Near(0.25f, MathfX.Remap(0.75f, 0, 1, 1, 0));
         Assert.Equal(MathfX.Directions.FORWARD, MathfX.DirQuadrant(new Vector2(0.1f, 1)));
         Assert.Equal(MathfX.Directions.LEFT, MathfX.DirQuadrant(new Vector2(-1, 0.2f)));
         Assert.Equal(MathfX.Directions.BACKWARD, MathfX.DirQuadrant(new Vector2(0, -1), 0.01f, 90, 120));

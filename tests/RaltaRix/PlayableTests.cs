@@ -4,6 +4,12 @@ using Xunit;
 
 public class PlayableTests
 {
+    struct ClipPlayable : IPlayable
+    {
+        public Playable playable;
+        public PlayableHandle GetHandle() => playable.GetHandle();
+    }
+
     [Fact]
     public void InputsAreFoundDisconnectedAndPurged()
     {
@@ -17,6 +23,7 @@ public class PlayableTests
         }
 
         Assert.Equal(2, mixer.InputPortOf(clips[2]));
+        Assert.Equal(1, mixer.InputPortOf(new ClipPlayable { playable = clips[1] }));
         Assert.True(mixer.DisconnectInput(clips[2]));
         Assert.Equal(-1, mixer.InputPortOf(clips[2]));
         Assert.False(mixer.DisconnectInput(clips[2]));

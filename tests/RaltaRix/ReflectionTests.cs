@@ -14,6 +14,8 @@ public class ReflectionTests
     public class Thing : IThing<int, string> { }
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)] public class MarkAttribute : Attribute { public string tag; }
     [Mark(tag = "plugin")] public class Marked { [Mark(tag = "static")] static void Run() { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class TagAttribute : Attribute { }
+    [Tag, Tag] public class Twice { }
     public abstract class AbstractThing { }
     public class Concrete : AbstractThing { }
     public class Titled { public virtual string Title { get; set; } }
@@ -42,7 +44,8 @@ public class ReflectionTests
         Plugins.ByParent(typeof(AbstractThing), found.Add, assembly);
         Plugins.ByGenericInterface(typeof(IThing<,>), (t, a, b, c) => found.Add(b), assembly);
         Plugins.ByAttribute<MarkAttribute>((t, a) => found.Add(t), assembly);
-        Assert.Equal(new[] { typeof(Concrete), typeof(string), typeof(Marked) }, found);
+        Plugins.ByAttribute<TagAttribute>((t, a) => found.Add(t), assembly);
+        Assert.Equal(new[] { typeof(Concrete), typeof(string), typeof(Marked), typeof(Twice) }, found);
         var methods = new List<string>();
         Extensions.ByAttribute<MarkAttribute>((m, a) => methods.Add(m.Name + ":" + a.tag), assembly);
         Assert.Equal(new[] { "Run:static" }, methods);

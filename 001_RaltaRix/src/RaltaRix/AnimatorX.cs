@@ -40,15 +40,15 @@ namespace RaltaRix
 
         private static bool CacheAnimator(Animator animator, bool force = false)
         {
-            bool hasAnimator = animators.Contains(animator);
-            // Once an animator is cached it is not read again unless forced. Parameters added to
-            // its controller later stay unseen until a refresh.
-            if (hasAnimator && !force) return true;
-
             // An inactive animator is not cached, so a later call can retry once its object is
             // active.
             if (animator == null || !animator.gameObject.activeInHierarchy)
                 return false;
+
+            bool hasAnimator = animators.Contains(animator);
+            // Once an animator is cached it is not read again unless forced. Parameters added to
+            // its controller later stay unseen until a refresh.
+            if (hasAnimator && !force) return true;
             
             if (!hasAnimator) animators.Add(animator);
 

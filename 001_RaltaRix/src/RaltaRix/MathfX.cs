@@ -82,10 +82,9 @@ namespace RaltaRix
 
             var coeff = (newMax - newMin) / (oldMax - oldMin);
 
-            // Clamping assumes newMin <= newMax; Mathf.Clamp with reversed bounds does not clamp
-            // between them.
+            // Clamping keeps the result between newMin and newMax in either order.
             if (clamp)
-                return Mathf.Clamp((value - oldMin) * coeff + newMin, newMin, newMax);
+                return Mathf.Clamp((value - oldMin) * coeff + newMin, Mathf.Min(newMin, newMax), Mathf.Max(newMin, newMax));
             else
                 return (value - oldMin) * coeff + newMin;
         }

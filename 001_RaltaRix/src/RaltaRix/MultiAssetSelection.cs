@@ -170,9 +170,10 @@ namespace RaltaRix
             foreach(var asset in catalog.assets)
             {
                 // Bit i corresponds to the catalog order, e.g. mask 5 selects assets 0 and 2;
-                // shifts wrap after 64, so asset 64 reuses bit 0.
-                if((mask & (ulong)1 << index++) != 0)
+                // assets from 64 on have no bit.
+                if(index < 64 && (mask & (ulong)1 << index) != 0)
                     selection.Add(asset);
+                index++;
             }
         }
 
@@ -189,7 +190,7 @@ namespace RaltaRix
             foreach(var asset in catalog.assets)
             {
                 // Selected assets that are not in the catalog do not appear in the mask.
-                if(selection.Contains(asset))
+                if(selection.Contains(asset) && index < 64)
                     mask |= (ulong)1 << index;
                 index++;
             }

@@ -14,7 +14,7 @@ namespace RaltaRix
             // Returns the first port whose input equals the given playable, or -1 when not
             // connected.
             for (var i = 0; i < playable.GetInputCount(); i++)
-                if (playable.GetInput(i).Equals(input))
+                if (playable.GetInput(i).GetHandle().Equals(input.GetHandle()))
                     return i;
             return -1;
         }
@@ -24,7 +24,7 @@ namespace RaltaRix
             where V : struct, IPlayable
         {
             for (var i = 0; i < playable.GetInputCount(); i++)
-                if (playable.GetInput(i).Equals(input))
+                if (playable.GetInput(i).GetHandle().Equals(input.GetHandle()))
                 {
                     playable.DisconnectInput(i);
                     return true;

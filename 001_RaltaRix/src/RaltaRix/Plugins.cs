@@ -159,10 +159,9 @@ namespace RaltaRix
         {
             foreach (var t in ReflectionUtils.GetAllLoadableTypes(assemblies))
             {
-                // The attribute is fetched twice; the second call supplies the instance given to
-                // the callback.
-                if (t.GetCustomAttribute(from, true) != null && StdFilter(t))
-                    callback.Invoke(t, t.GetCustomAttribute(from, true));
+                // When several are present only the first is passed to the callback.
+                if (t.IsDefined(from, true) && StdFilter(t))
+                    callback.Invoke(t, (Attribute)t.GetCustomAttributes(from, true)[0]);
             }
         }
     #endregion

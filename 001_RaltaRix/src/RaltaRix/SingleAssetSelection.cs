@@ -109,8 +109,9 @@ namespace RaltaRix
 			int index = 0;
 			foreach(var asset in catalog.assets)
 			{
-				if((mask & (ulong)1 << index++) != 0)
+				if(index < 64 && (mask & (ulong)1 << index) != 0)
 					selection = asset;
+				index++;
 			}
 		}
 
@@ -124,7 +125,7 @@ namespace RaltaRix
 			int index = 0;
 			foreach(var asset in catalog.assets)
 			{
-				if(selection == asset)
+				if(selection == asset && index < 64)
 					mask |= (ulong)1 << index;
 				index++;
 			}

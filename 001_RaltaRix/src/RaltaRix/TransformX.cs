@@ -191,9 +191,8 @@ namespace RaltaRix
                 depth++;
             }
 
-            // Holds at most results.Length - 1 entries, so a full-length array keeps one slot
-            // unused; the nearest ancestors are kept when cut short.
-            depth = Mathf.Min(depth, results.Length-1);
+            // Holds at most results.Length entries; the nearest ancestors are kept when cut short.
+            depth = Mathf.Min(depth, results.Length);
             tr = t;
 
             for(int i = depth-1; i >= 0; i--)

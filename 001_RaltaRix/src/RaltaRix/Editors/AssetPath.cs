@@ -80,15 +80,14 @@ namespace RaltaRix.Editors {
         public AssetPath WithExt(string ext) => new AssetPath(this) { ext = ext };
 
         /// <summary>
-        /// The project root is taken as dataPath with "Assets" removed. Every occurrence is
-        /// replaced, so a root path that contains "Assets" elsewhere comes out changed.
+        /// The project root is taken as dataPath with its closing "Assets" removed.
         /// </summary>
-        public bool Exists() => System.IO.File.Exists(Application.dataPath.Replace("Assets", "") + ToString());
+        public bool Exists() => System.IO.File.Exists(Application.dataPath.Remove(Application.dataPath.Length - "Assets".Length) + ToString());
 
         public AssetPath WithoutExt() => new AssetPath(this).WithExt("");
 
         public string ToSystemPath() {
-            return Application.dataPath.Replace("Assets", "") + (string) this;
+            return Application.dataPath.Remove(Application.dataPath.Length - "Assets".Length) + (string) this;
         }
         public void FromSystemPath(string path) {
             if(string.IsNullOrEmpty(path)) {
@@ -100,7 +99,7 @@ namespace RaltaRix.Editors {
             path = path.Replace("\\", "/");
             // Removes the project root prefix, which turns an absolute path into one relative to
             // the project.
-            path = path.Replace(Application.dataPath.Replace("Assets", "").TrimEnd('/'), "");
+            path = path.Replace(Application.dataPath.Remove(Application.dataPath.Length - "Assets".Length).TrimEnd('/'), "");
             if(path.Length > 1) path = path.TrimStart('/');
 
             this.dir = Path.GetDirectoryName(path).Replace("\\", "/");

@@ -37,7 +37,7 @@ namespace RaltaRix.Internal
         where TContainer : IProxy<TInterface, TContainer>, new()
     {
         [SerializeField]
-        protected List<TContainer> iProxyInnerContainer;
+        protected List<TContainer> iProxyInnerContainer = new List<TContainer>();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
             => this.GetEnumerator();
