@@ -83,7 +83,7 @@ namespace RaltaRix.Lugh
             var ro = GetRO(key);
             if (ro != null)
             {
-                return new DataPoint(ro, ReflectionExplorer.I, root, key);
+                return new DataPoint(ro, ReflectionExplorer.I, parent, key);
             }
 
             // Only reached when GetRO gave null for this key.

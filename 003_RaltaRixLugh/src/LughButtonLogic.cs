@@ -122,8 +122,9 @@ namespace RaltaRix.Lugh {
         }
 
         bool ProcessRelease(ILughEventSystem system, string buttonId, bool broadcast) {
-            if (activeId == null) {
-                // With no active press, returning true clears RELEASE without sending any events.
+            if (activeId != buttonId) {
+                // With no active press of this button, returning true clears RELEASE without
+                // sending any events.
                 return true;
             }
 

@@ -123,7 +123,7 @@ namespace RaltaRix.Lugh
                 bool canClaimControl = true;
 
                 // The active module never competes with itself, so a still-valid active module is
-                // kept unless a module earlier in the list is requested and accepts the switch.
+                // kept unless another module is requested and accepts the switch.
                 canClaimControl &= module != activeModule;
                 canClaimControl &= !SinkSignals(module);
                 canClaimControl &= !(module is MonoBehaviour _behavior) || 

@@ -512,12 +512,18 @@ namespace RaltaRix.Lugh {
 
 			var c = ComputeStackCount();
 			var lines = Mathf.CeilToInt(count * 1.0f / c);
-			if (eventData.dir  == LughNavDirection.UP    && index  < c
-				|| eventData.dir    == LughNavDirection.RIGHT && index % c >= c - 1
-				|| eventData.dir    == LughNavDirection.DOWN  && index >= (lines - 1) * c
-				|| eventData.dir    == LughNavDirection.LEFT  && index % c == 0) return false; // terminator
+			// Horizontal types run their lines left to right and stack within a line top to bottom.
+			var dir = scrollType is not (ScrollType.HORIZONTAL or ScrollType.HORIZONTAL_GRID) ? eventData.dir : eventData.dir switch {
+				LughNavDirection.LEFT => LughNavDirection.UP,   LughNavDirection.UP   => LughNavDirection.LEFT,
+				LughNavDirection.RIGHT => LughNavDirection.DOWN, LughNavDirection.DOWN => LughNavDirection.RIGHT,
+				var other => other
+			};
+			if (dir  == LughNavDirection.UP    && index  < c
+				|| dir    == LughNavDirection.RIGHT && index % c >= c - 1
+				|| dir    == LughNavDirection.DOWN  && index >= (lines - 1) * c
+				|| dir    == LughNavDirection.LEFT  && index % c == 0) return false; // terminator
 			
-			switch (eventData.dir) {
+			switch (dir) {
 				case LughNavDirection.UP    : index -= c;        break;
 				case LughNavDirection.RIGHT : index++;           break;
 				case LughNavDirection.DOWN  : index += c;        break;

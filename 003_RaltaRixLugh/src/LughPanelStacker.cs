@@ -64,9 +64,13 @@ namespace RaltaRix.Lugh {
             if(windowStack.Count == 0)
                 onEnter.Invoke();
 
-            // The panel underneath loses input while another sits above it.
-            if(windowStack.Count > 0)
+            // The panel underneath loses input while another sits above it. One still opening is
+            // first snapped open, so the end of its open cannot give it input back.
+            if(windowStack.Count > 0) {
+                if(windowStack.Peek().instance.state == LughPanel.State.OPENING)
+                    windowStack.Peek().instance.Open(true);
                 windowStack.Peek().instance.interactable = false;
+            }
 
             windowStack.Push((newInstance, panel));
             initStack.Push(init);

@@ -91,12 +91,19 @@ namespace RaltaRix.Lugh
             }
 
             bool pointerIsType = pointer is Type;
+            var fieldInfo = GetFieldInfo(pointer, varName, !pointerIsType);
+            var propertyInfo = GetPropertyInfo(pointer, varName, !pointerIsType);
+            // A name the type does not have gives no point to read or write.
+            if (fieldInfo == null && propertyInfo == null)
+            {
+                return DataPoint.INVALID;
+            }
             
             return new DataPoint(new Accessor()
             {
                 owner = pointerIsType ? null : pointer,
-                fieldInfo = GetFieldInfo(pointer, varName, !pointerIsType),
-                propertyInfo = GetPropertyInfo(pointer, varName, !pointerIsType)
+                fieldInfo = fieldInfo,
+                propertyInfo = propertyInfo
             }, I, parent, path);
         }
 
@@ -463,10 +470,26 @@ namespace RaltaRix.Lugh
                 accessor.propertyInfo.SetValue(accessor.owner, value);
                 return true;
             }
+            else if (accessor.owner is IDictionary dictionary)
+            {
+                if (Equals(dictionary[accessor.key], value))
+                {
+                    return false;
+                }
+                dictionary[accessor.key] = value;
+                return true;
+            }
+            else if (accessor.owner is IList array)
+            {
+                if (Equals(array[accessor.idx], value))
+                {
+                    return false;
+                }
+                array[accessor.idx] = value;
+                return true;
+            }
             else
             {
-                // Dictionary and list Accessors are never written here and always report no
-                // change.
                 return false;
             }
         }

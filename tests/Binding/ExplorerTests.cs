@@ -22,9 +22,13 @@ public class ExplorerTests : BindingTest
         Assert.True(root["hp"].Set(31));
         Assert.False(root["hp"].Set(31));
         Assert.Equal(31, hero.hp);
+        Assert.True(root["items"][1].Set("axe"));
+        Assert.True(root["stats"]["dex"].Set(8));
+        Assert.Equal(("axe", 8), (hero.items[1], hero.stats["dex"]));
         Assert.Throws<System.InvalidOperationException>(() => root["items"].Set(1));
         Assert.Throws<System.ArgumentException>(() => root["Title"].Set("x"));
         Assert.Equal(root["hp"], ReflectionExplorer.Build(hero, "hp"));
+        Assert.False(ReflectionExplorer.Build(hero, "missing").isValid);
     }
 
     [Fact]

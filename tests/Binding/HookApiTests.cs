@@ -7,7 +7,7 @@ using Xunit;
 
 public class HookApiTests : BindingTest
 {
-    public class Save { public int saveIdx = 2; public float volume = 0.5f; public List<string> maps = new() { "north", "south" }; public Dictionary<string, int> scores = new() { ["a"] = 1 }; }
+    public class Save { public int saveIdx = 2; public float volume = 0.5f; public List<string> maps = new() { "north", "south" }; public Dictionary<string, int> scores = new() { ["a"] = 1 }; public string title; }
 
     /// A flat source over one object: its own name is the object, any member name is a key.
     public class SaveSource : FlatDataSource
@@ -45,6 +45,10 @@ public class HookApiTests : BindingTest
         Assert.Equal("south", root["maps"][1].Get<string>());
         Assert.Same(DataHook.INVALID, root["maps"][5]);
         Assert.Same(DataHook.INVALID, root["nothing"]);
+        Assert.Same(DataHook.INVALID, root["nothing"]["deeper"]);
+        Assert.Same(DataHook.INVALID, root["title"]["Length"]);
+        root["title"].Set("North");
+        Assert.Equal("North", source.save.title);
         Assert.Equal(2, root["maps"].Count());
         Assert.Equal(new[] { "a" }, root["scores"].Keys());
         Assert.Equal(1, root["scores"]["a"].Get<int>());

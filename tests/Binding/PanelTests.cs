@@ -83,6 +83,12 @@ public class PanelTests : LughTest
         stacker.DestackAll(true);
         Assert.Equal(0, stacker.depth);
         Assert.Equal(new[] { "enter", "exit" }, log.FindAll(l => l is "enter" or "exit"));
+
+        var opening = Panel("Opening", animated: true);
+        stacker.Stack(opening, false, LughPanelStacker.Mode.INSTANCE);
+        stacker.Stack(prefab, false);
+        EngineHost.Frames(70);
+        Assert.False(opening.interactable);
     }
 
     [Fact]

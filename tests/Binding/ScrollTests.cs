@@ -13,10 +13,11 @@ public class ScrollTests : BindingTest
     RectTransform viewport;
 
     /// A list scroller over ten pooled items of 200 x 100, seen through a 200 x 300 viewport.
-    LughListScroller Scroller(LughListScroller.ScrollType type, System.Action<LughListScroller> setup = null)
+    LughListScroller Scroller(LughListScroller.ScrollType type, System.Action<LughListScroller> setup = null, System.Action<RectTransform> itemSetup = null)
     {
         hero.items = Enumerable.Range(0, 10).Select(i => $"item{i}").ToList();
         var set = PooledItems();
+        itemSetup?.Invoke(set.prefab);
         var prefabAlpha = set.prefab.gameObject.AddComponent<CanvasGroup>();
         set.prefab.gameObject.AddComponent<WeightedAlpha>().group = prefabAlpha;
         var go = new GameObject("Scroller", typeof(RectTransform));
@@ -68,6 +69,23 @@ public class ScrollTests : BindingTest
         Assert.Equal(new[] { "item0", "item1", "item2", "item3", "item4", "item5" }, Shown);
         var second = viewport.Cast<Transform>().Select(t => (RectTransform)t).First(t => TextOf(t) == "item1");
         Assert.Equal(new Vector2(100, 100), second.rect.size);
+    }
+
+    [Fact]
+    public void AHorizontalGridNavigatesAcrossItsColumns()
+    {
+        Scroller(LughListScroller.ScrollType.HORIZONTAL_GRID, s => s.cellSize = new Vector2Int(100, 100), item => item.gameObject.AddComponent<LughButton>());
+        var system = new GameObject("System").AddComponent<LughEventSystem>();
+        GameObject Item(string text) => viewport.Cast<Transform>().First(t => TextOf((RectTransform)t) == text).gameObject;
+        string Nav(LughNavDirection dir)
+        {
+            ((ILughEventHandler<LughNavEvent>)scroller).Handle(new LughNavEvent { system = system, dir = dir });
+            return TextOf((RectTransform)system.selection.transform);
+        }
+        system.Select(null, Item("item3"));
+
+        Assert.Equal("item6", Nav(LughNavDirection.RIGHT));
+        Assert.Equal("item9", Nav(LughNavDirection.RIGHT));
     }
 
     [Fact]

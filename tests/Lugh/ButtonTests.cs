@@ -42,6 +42,15 @@ public class ButtonTests : LughTest
         EngineHost.Frame();
         Release("Fire1");
         Assert.DoesNotContain("trigger", log);
+
+        input.actionMappings.Add(new ActionMapping { input = "Fire2", action = "Alt" });
+        Serialized<System.Collections.Generic.List<string>>(mouse, "focusActions").Add("Alt");
+        Press("Fire2");
+        Input.mousePosition = new Vector3(960, 540);
+        Press("Fire1");
+        Release("Fire2");
+        Release("Fire1");
+        Assert.Equal("trigger", log.Last(l => !l.Contains("highlight")));
     }
 
     [Fact]

@@ -101,7 +101,7 @@ namespace RaltaRix.Lugh.Binding {
         /// The child hook uses the solver and flags chosen by Find, so each level may be resolved
         /// by a different solver. When the lookup fails the result is INVALID, never null.
         /// </summary>
-        public DataHook this[string key] => solver.Find(this, key, out var foundSolver, out var flags) ? new DataHook(
+        public DataHook this[string key] => solver != null && solver.Find(this, key, out var foundSolver, out var flags) ? new DataHook(
 	        parent: this,
 	        solver: foundSolver,
 	        flags: flags,
@@ -112,7 +112,7 @@ namespace RaltaRix.Lugh.Binding {
         /// An index child leaves key null, and solvers use that null key to choose list access over
         /// key access.
         /// </summary>
-        public DataHook this[int idx] => solver.Find(this, idx, out var foundSolver, out var flags) ? new DataHook(
+        public DataHook this[int idx] => solver != null && solver.Find(this, idx, out var foundSolver, out var flags) ? new DataHook(
 	        parent: this,
 	        solver: foundSolver,
 	        flags: flags,

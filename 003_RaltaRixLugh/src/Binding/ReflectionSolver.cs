@@ -49,7 +49,7 @@ namespace RaltaRix.Lugh.Binding {
 
             // When a data member of the same name also exists, its read/write flags replace the
             // dictionary flags.
-            if (ReflectionUtils.HasDataMember(t.GetType(), key, out var isReadable, out var isWriteable)) 
+            if (t != null && ReflectionUtils.HasDataMember(t.GetType(), key, out var isReadable, out var isWriteable)) 
 	            flags = HookFlags.VALID | (isReadable ? HookFlags.READABLE : 0) | (isWriteable ? HookFlags.WRITEABLE : 0);
 
 	        return flags != 0;
@@ -101,18 +101,18 @@ namespace RaltaRix.Lugh.Binding {
 		        if (dict is { } && dict.Contains(dataHook.key)) {
 			        // The change is measured against the old value before the write, and the write
 			        // still happens when the values are equal.
-			        changed = !dict[dataHook.key].Equals(value);
+			        changed = !Equals(dict[dataHook.key], value);
 			        dict[dataHook.key] = value;
 		        }
 		        else {
-			        changed = !parent.GetValue<T>(dataHook.key).Equals(value);
+			        changed = !Equals(parent.GetValue<T>(dataHook.key), value);
 			        parent.SetValue(dataHook.key, value);
 		        }
 	        }
 	        else {
 		        var list = parent as IList;
 		        if (list is { } && list.Count > dataHook.idx) {
-			        changed = !list[dataHook.idx].Equals(value);
+			        changed = !Equals(list[dataHook.idx], value);
 			        list[dataHook.idx] = value;
 		        }
 	        }
