@@ -68,8 +68,8 @@ namespace RaltaRix.Lugh
 			    return;
 		    }
 		    current = GetItem(selected);
-		    current.SetParent(viewport);
 		    if (current != null) {
+			    current.SetParent(viewport);
 			    SetVisibility(current, true, instant);
 		    }
 	    }

@@ -179,17 +179,17 @@ namespace RaltaRix.Lugh {
 			// Checks run in order: list-style selections first, then a single literal; an index
 			// item never matches a string literal and vice versa.
 			if ((vp.idx != -1)) { if (this.selection.point.isArray)      { return this.selection.point.AsList<int>().Contains(vp.idx); } }
-			if ((vp.key != null)) { if (this.selection.point.isDictionary) { return this.selection.point.AsList<string>().Contains(vp.key); } }
+			if ((vp.key != null)) { if (this.selection.point.isArray)      { return this.selection.point.AsList<string>().Contains(vp.key); } }
 			if ((vp.idx != -1)) { if (this.selection.point.isLiteral)    { return this.selection.point.Get<int>() == vp.idx; } }
 			if ((vp.key != null)) { if (this.selection.point.isLiteral)    { return this.selection.point.Get<string>() == vp.key; } }
 			// Reached when the item addressing and the selection shape do not pair up, for example
-			// a keyed item against an int list.
+			// an indexed item against a dictionary.
 			throw new ArgumentException("Incompatible items and selection");
 		}
 
 		private bool SetSelected(VirtualPoint vp, bool value) {
 			if ((vp.idx != -1)) { if (this.selection.point.isArray)      { return this.selection.point.AsList<int>().Set(vp.idx, value); } }
-			if ((vp.key != null)) { if (this.selection.point.isDictionary) { return this.selection.point.AsList<string>().Set(vp.key, value); } }
+			if ((vp.key != null)) { if (this.selection.point.isArray)      { return this.selection.point.AsList<string>().Set(vp.key, value); } }
 			// A single-value selection is only written when it would change; clearing writes -1,
 			// so deselecting another item is a no-op that returns false.
 			if ((vp.idx != -1)) { if (this.selection.point.isLiteral)    { if ((value && (this.selection.point.Get<int>() != vp.idx)) || (!value && (this.selection.point.Get<int>() == vp.idx))) { return this.selection.point.Set(value ? vp.idx : -1); } } }

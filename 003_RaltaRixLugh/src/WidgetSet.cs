@@ -268,13 +268,13 @@ namespace RaltaRix.Lugh
 
 		public RectTransform Request(int index, Transform parent = null, bool preview = false)
 		{
-			// Indexes past the end are clamped to the last item. With no items the POOLED index
-			// becomes -1.
+			// Indexes past the end are clamped to the last item. With no items there is no widget.
 			index = source switch {
 				Source.STATIC => Mathf.Min(index, toggles.Count - 1),
 				Source.POOLED => Mathf.Min(index, ItemCount() - 1),
 				_             => throw new ArgumentOutOfRangeException()
 			};
+			if(index < 0) return null;
 			// A static view released before is brought back like a new one.
 			var (widget, isNew) = source switch {
 				Source.STATIC => (toggles[index], !toggles[index].gameObject.activeSelf),

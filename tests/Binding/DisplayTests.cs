@@ -51,6 +51,15 @@ public class DisplayTests : BindingTest
         var raw = go.AddComponent<RawTextDisplay>();
         raw.Set("raw");
         Assert.Equal("raw", text.text);
+
+        var gone = Text("Gone", out var goneObject);
+        Object.DestroyImmediate(goneObject);
+        var own = Text("Own", out var ownObject);
+        var stale = ownObject.AddComponent<RawTextDisplay>();
+        stale.asTmp = gone;
+        ownObject.SetActive(true);
+        stale.Set("own");
+        Assert.Equal("own", own.text);
     }
 
     [Fact]

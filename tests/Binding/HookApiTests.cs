@@ -7,14 +7,14 @@ using Xunit;
 
 public class HookApiTests : BindingTest
 {
-    public class Save { public int saveIdx = 2; public float volume = 0.5f; public List<string> maps = new() { "north", "south" }; public Dictionary<string, int> scores = new() { ["a"] = 1 }; public string title; }
+    public class Save { public int saveIdx = 2; public float volume = 0.5f; public List<string> maps = new() { "north", "south" }; public Dictionary<string, int> scores = new() { ["a"] = 1 }; public string title; public Dictionary<string, string> notes = new() { ["a"] = null }; }
 
-    /// A flat source over one object: its own name is the object, any member name is a key.
+    /// A flat source over one object: its own name is the object, any member name is a key, "music" the volume.
     public class SaveSource : FlatDataSource
     {
         public Save save = new();
         protected override (object accessor, string memberName) GetAccessor(string key)
-            => key == name ? (save, null) : typeof(Save).GetField(key) != null ? (save, key) : (null, null);
+            => key == name ? (save, null) : key == "music" ? (save, "volume") : typeof(Save).GetField(key) != null ? (save, key) : (null, null);
     }
 
     [Fact]
@@ -47,14 +47,17 @@ public class HookApiTests : BindingTest
         Assert.Same(DataHook.INVALID, root["nothing"]);
         Assert.Same(DataHook.INVALID, root["nothing"]["deeper"]);
         Assert.Same(DataHook.INVALID, root["title"]["Length"]);
-        root["title"].Set("North");
-        Assert.Equal("North", source.save.title);
+        root["notes"]["a"].Set("North");
+        Assert.Equal("North", source.save.notes["a"]);
         Assert.Equal(2, root["maps"].Count());
         Assert.Equal(new[] { "a" }, root["scores"].Keys());
         Assert.Equal(1, root["scores"]["a"].Get<int>());
         root["scores"]["a"].Set(3);
         Assert.Equal(3, source.save.scores["a"]);
 
+        Assert.Equal(0.5f, root["music"].Get<float>());
+        root["music"].Set(0.25f);
+        Assert.Equal(0.25f, source.save.volume);
         root["volume"].Set(root["saveIdx"]);
         Assert.Equal(2f, source.save.volume);
         source.save.volume = 2.7f;
@@ -87,6 +90,13 @@ public class HookApiTests : BindingTest
         Change("selected", 3);
         Assert.False(flags[^1]);
         Assert.False(injector.root[3]["selected"].Set(true));
+
+        hero.items = new List<string> { "dex" };
+        injector.items = Binding("stats");
+        injector.selection = Binding("items");
+        Assert.True(injector.root["dex"]["selected"].Get<bool>());
+        Assert.True(injector.root["str"]["selected"].Set(true));
+        Assert.Equal(new[] { "dex", "str" }, hero.items);
     }
 
     [Fact]

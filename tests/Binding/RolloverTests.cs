@@ -150,5 +150,11 @@ public class RolloverTests : BindingTest
         list.Next();
         Assert.Equal(2, list.selected);
         Assert.Equal(new[] { false, false, true }, items.Select(i => i.gameObject.activeSelf));
+
+        hero.items.Clear();
+        list.source = LughItemSource.PROVIDER;
+        list.widgetSet = PooledItems();
+        list.Previous();
+        Assert.Equal(-1, list.selected);
     }
 }

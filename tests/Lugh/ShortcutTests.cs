@@ -93,7 +93,8 @@ public class ShortcutTests : LughTest
         var mutable = go.AddComponent<LughMutable>();
         mutable.interactable = button;
         mutable.selectable = button;
-        mutable.lockInteractable = mutable.lockSelectable = true;
+        mutable.lockInteractable = mutable.lockSelectable = mutable.useSetState = true;
+        mutable.setState = "muted";
         mutable.controlSchemes = Tags<MultiTag>(schemes, "Gamepad", "Mouse");
         go.SetActive(true);
         Assert.Same(gamepad, system.activeModule);
@@ -111,7 +112,9 @@ public class ShortcutTests : LughTest
 
         UseGamepad();
         Assert.True(button.interactionLock.locked);
+        Assert.True(button.GetState("muted"));
         go.SetActive(false);
         Assert.False(button.interactionLock.locked);
+        Assert.False(button.GetState("muted"));
     }
 }

@@ -75,8 +75,8 @@ namespace RaltaRix.Lugh.Binding {
 		}
 
 		/// <summary>
-		/// Child hooks hand their solver to ReflectionSolver, so this runs only if a hook still
-		/// names this source.
+		/// Child hooks hand their solver to ReflectionSolver, which reads and writes them through
+		/// Solve and Set here.
 		/// </summary>
 		public T Get<T>(DataHook dataHook) {
 			if (dataHook.isRoot)
@@ -97,7 +97,7 @@ namespace RaltaRix.Lugh.Binding {
 			var old = accessor.accessor.GetValue<T>(accessor.memberName);
 			
 			// An unchanged value skips the write and returns false.
-			if (value.Equals(old))
+			if (Equals(value, old))
 				return false;
 			
 			accessor.accessor.SetValue(accessor.memberName, value);

@@ -68,6 +68,8 @@ namespace RaltaRix.Lugh.Binding {
         }
 
         public T Get<T>(DataHook dataHook) {
+	        // A child of a flat data source's root is read through that source, which maps its keys.
+	        if (dataHook.parent.solver is FlatDataSource) return (T)dataHook.Resolve();
 	        
 	        var parent = dataHook.parent.Resolve();
 	        
@@ -92,6 +94,7 @@ namespace RaltaRix.Lugh.Binding {
         }
 
         public bool Set<T>(DataHook dataHook, T value) {
+	        if (dataHook.parent.solver is FlatDataSource flat) return flat.Set(dataHook, value);
 	        var parent = dataHook.parent.Resolve();
 	        var changed = false;
 	        

@@ -64,6 +64,10 @@ namespace RaltaRix
             LughSystem.UnsubscribeAll(this);
             this.interactableLock.Release();
             this.selectableLock.Release();
+
+            // OnEnable applies the state again.
+            if (isOn && this.interactable != null && useSetState)
+                this.interactable.SetState(setState, false);
         }
 
         bool UpdateState(IAssetSelection scheme)

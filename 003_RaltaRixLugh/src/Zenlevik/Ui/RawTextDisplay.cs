@@ -9,9 +9,9 @@ namespace Zenlevik.Ui
 
         void Awake()
         {
-            // The object cast checks the raw reference, so only a field that was never assigned is
-            // filled from this object.
-            if ((object)asTmp == null)
+            // A field that was never assigned, or points at a destroyed text, is filled from this
+            // object.
+            if (asTmp == null)
             {
                 asTmp = GetComponent<TMPro.TextMeshProUGUI>();
             }
