@@ -43,14 +43,14 @@ namespace RaltaRix.Lugh
         }
         
         /// <summary>
-        /// The current and path arguments are not kept, so ToString returns null.
+        /// The current argument is not kept; ToString returns the path.
         /// </summary>
         public DataPoint(object pointer, IDataExplorer explorer, DataPoint current, string path = null)
         {
             this.isValid = true;
             this.explorer = explorer;
             this.pointer = pointer;
-            this.path = null;
+            this.path = path;
         }
         /// <summary>
         /// A null explorer gives empty results here and for the indexers, but Count, Get, Set and

@@ -47,7 +47,7 @@ namespace RaltaRix.Lugh
         {
             if (obj is EndPoint endPoint)
             {
-                return endPoint.id.Equals(id);
+                return Equals(endPoint.id, id);
             }
 
             return false;

@@ -26,8 +26,9 @@ namespace RaltaRix.Lugh
 
     void OnDisable()
     {
-      // Throws if OnEnable found no field, because dataPoint is then invalid.
-      DataBinder.I.Free(dataPoint);
+      // Only a field that OnEnable bound is freed.
+      if (dataPoint.isValid)
+        DataBinder.I.Free(dataPoint);
     }
   }
 }

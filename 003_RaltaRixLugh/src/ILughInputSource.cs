@@ -60,9 +60,9 @@ namespace RaltaRix.Lugh {
 		public List<AnalogInputMapping> analogButtons;
 
 		private void LateUpdate() {
-			// Stores this frame's axis values after all reads, so next frame's reads compare
+			// Stores this frame's raw axis values after all reads, so next frame's reads compare
 			// against them for edges.
-			this.analogButtons.ForEach(a => { this.analogBtnHistory.ForceSet(a.input, Input.GetAxis(a.input)); });
+			this.analogButtons.ForEach(a => { this.analogBtnHistory.ForceSet(a.input, this.GetGamepadAxisRaw(a.input)); });
 		}
 
 		public virtual string            compositionString    => Input.compositionString;

@@ -52,14 +52,11 @@ namespace RaltaRix.Lugh
     public static class LughEventDispatcher
     {
         /// <summary>
-        /// Shared scratch lists reused by every dispatch call to avoid allocating; a nested
-        /// dispatch from inside a handler overwrites them while an outer loop may still be reading
-        /// them.
+        /// Shared scratch lists reused by the handler lookups to avoid allocating; each dispatch
+        /// builds its own chains, so a nested dispatch from inside a handler leaves them alone.
         /// </summary>
         static readonly List<Component> components = new List<Component>();
         static readonly List<GameObject> trunkChain = new List<GameObject>();
-        static readonly List<GameObject> exitChain = new List<GameObject>();
-        static readonly List<GameObject> enterChain = new List<GameObject>();
 
         /// <summary>
         /// Builds a branch dispatch chain.
@@ -262,10 +259,9 @@ namespace RaltaRix.Lugh
         /// <returns></returns>
         public static bool LineDispatch<TEvent>(GameObject subject,TEvent @event) where TEvent:struct
         {
-            // Reuses the shared trunk list as branch storage, so this call overwrites anything a
-            // trunk-based call left there.
-            BuildLineChain(subject,LughEventDispatcher.trunkChain);
-            return LughEventDispatcher.Publish<TEvent>(LughEventDispatcher.trunkChain,@event);
+            var chain = new List<GameObject>();
+            BuildLineChain(subject,chain);
+            return LughEventDispatcher.Publish<TEvent>(chain,@event);
         }
 
         /// <summary>
@@ -287,21 +283,22 @@ namespace RaltaRix.Lugh
             where TExit:struct
             where TEnter:struct
         {
-            // Fills the shared trunk, exit and enter lists that the publishes below read from.
-            BuildStateChains(from,to,LughEventDispatcher.trunkChain,exitChain,enterChain);
+            // Fills the trunk, exit and enter lists that the publishes below read from.
+            List<GameObject> trunkChain = new List<GameObject>(), exitChain = new List<GameObject>(), enterChain = new List<GameObject>();
+            BuildStateChains(from,to,trunkChain,exitChain,enterChain);
 
             // Both sides are always published, so the enter side still runs even when the exit
             // side was handled.
-            bool hitExit = LughEventDispatcher.Publish(LughEventDispatcher.exitChain,exitEvent);
-            var hitEnter = LughEventDispatcher.Publish(LughEventDispatcher.enterChain,enterEvent);
+            bool hitExit = LughEventDispatcher.Publish(exitChain,exitEvent);
+            var hitEnter = LughEventDispatcher.Publish(enterChain,enterEvent);
 
             // When only one side found a handler, the other event continues up through the shared
             // ancestors, so a common container still sees the matching half of the transition.
             if (!hitExit && hitEnter)
-                LughEventDispatcher.Publish(LughEventDispatcher.trunkChain,exitEvent);
+                LughEventDispatcher.Publish(trunkChain,exitEvent);
 
             if (hitExit && !hitEnter)
-                LughEventDispatcher.Publish(LughEventDispatcher.trunkChain,enterEvent);
+                LughEventDispatcher.Publish(trunkChain,enterEvent);
         }
     }
 }

@@ -120,6 +120,12 @@ namespace RaltaRix.Lugh
 			RefreshScroller(scroller, scroller);			
 		}
 
+		protected void OnDestroy()
+		{
+			// A destroyed bar stops following its scroller, which may live on.
+			RefreshScroller(scroller, null);
+		}
+
 		public bool Handle(LughScrollEvent eventData) {
 			float speedMult = scroller == null ? scrollSpeedMult : scroller.scrollSpeed;
 			// Positive delta.y moves toward 0; the raw field is written here and the snapped value

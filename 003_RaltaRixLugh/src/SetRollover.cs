@@ -66,6 +66,8 @@ namespace RaltaRix.Lugh
 			}
 			// Setup releases every widget except the selected one, then requests it.
 			Setup(selected);
+			// OnDisable released the sub-control locks.
+			SetInteractable(_interactable);
 			var ws = widgetSet;
 			ws.onRefresh += Refresh;
 		}
@@ -87,8 +89,9 @@ namespace RaltaRix.Lugh
 
 		void Refresh()
 		{
-			handles.Values.ForEach(h => h.Release());
 			Setup(selected);
+			// Sub-controls stay locked while the control is not interactable.
+			SetInteractable(_interactable);
 		}
 
 		int _selected = -1;
@@ -139,9 +142,9 @@ namespace RaltaRix.Lugh
 				widgetSet.Release(oldIndex);
 			}
 			current = widgetSet.Request(selected);
-			current.SetParent(viewport, false);
-			current.Fill(viewport);
 			if (current != null) {
+				current.SetParent(viewport, false);
+				current.Fill(viewport);
 				SetVisibility(current, true, instant);
 			}
 		}

@@ -295,7 +295,6 @@ namespace UnityEngine
                     var all = go.GetComponentsInChildren<Component>(true);
                     foreach (var b in all.OfType<Behaviour>())
                     {
-                        b.destroyed = true;
                         if (b.live)
                         {
                             b.live = false;
@@ -336,8 +335,9 @@ namespace UnityEngine
 
         private static void Dispose(Component c)
         {
-            c.destroyed = true;
+            // As in the player, the component is still alive during its OnDestroy.
             if (c.awoken) Send(c, "OnDestroy");
+            c.destroyed = true;
             if (c is MonoBehaviour mb)
             {
                 StopCoroutines(mb);

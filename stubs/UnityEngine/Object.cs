@@ -56,13 +56,19 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type) => EngineHost.CreateScriptableObject(type);
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Component : Object
     {
         internal GameObject go;
         internal bool awoken;
 
         public GameObject gameObject => go;
-        public Transform transform => go?.transform;
+        /// Like the player, a destroyed component refuses to hand out its transform.
+        public Transform transform => destroyed ? throw new MissingReferenceException($"The {GetType().Name} has been destroyed.") : go?.transform;
         public string tag { get => go.tag; set => go.tag = value; }
         internal override string GetName() => go?.name;
         internal override void SetName(string value) => go.name = value;

@@ -28,6 +28,7 @@ public class ExplorerTests : BindingTest
         Assert.Throws<System.InvalidOperationException>(() => root["items"].Set(1));
         Assert.Throws<System.ArgumentException>(() => root["Title"].Set("x"));
         Assert.Equal(root["hp"], ReflectionExplorer.Build(hero, "hp"));
+        Assert.False(((EndPoint)root["hp"]).Equals((object)EndPoint.INVALID));
         Assert.False(ReflectionExplorer.Build(hero, "missing").isValid);
     }
 

@@ -132,6 +132,14 @@ public class RolloverTests : BindingTest
         Assert.Equal(2, rollover.value);
         Change("selected", 1);
         Assert.Equal(new[] { false, true, false }, views.Select(v => v.gameObject.activeSelf));
+
+        rollover.subControls = new ILughInteractableProxy.IList { sub };
+        rollover.interactable = false;
+        set.Refresh(false);
+        Assert.True(sub.interactionLock.locked);
+        go.SetActive(false);
+        go.SetActive(true);
+        Assert.True(sub.interactionLock.locked);
     }
 
     [Fact]

@@ -123,6 +123,8 @@ public class ScrollTests : BindingTest
         ((ILughEventHandler<LughScrollEvent>)scrollbar).Handle(new LughScrollEvent { delta = new Vector2(0, -2000) });
         Assert.Equal(scroller.at, scrollbar.at, 4);
         Assert.True(scroller.at > 0.5f);
+        Object.DestroyImmediate(bar);
+        scroller.at = 0.2f;
     }
 
     [Fact]

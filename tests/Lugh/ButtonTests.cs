@@ -109,5 +109,10 @@ public class ButtonTests : LughTest
         Release("Submit");
         Assert.Equal(new[] { "hold", "complete", "release" }, log.Where(l => l is "hold" or "complete" or "cancel" or "release"));
         Assert.False(button.GetState("held"));
+
+        Press("Submit", 25);
+        button.interactableSelf = false;
+        Release("Submit");
+        Assert.False(holdable.isHeld);
     }
 }

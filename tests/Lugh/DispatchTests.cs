@@ -52,6 +52,12 @@ public class DispatchTests : LughTest
         atMid.enabled = false;
         Assert.Equal(root, LughEventDispatcher.GetHandler<LughTriggerEvent>(leaf));
         Assert.Equal(leaf.GetComponentInParent<Recorder<LughTriggerEvent>>(true), atMid);
+
+        atMid.enabled = true;
+        atMid.result = false;
+        atMid.onHandle = e => LughEventDispatcher.LineDispatch(Node("Other"), new LughTriggerEvent());
+        LughEventDispatcher.LineDispatch(leaf, new LughTriggerEvent());
+        Assert.Equal(2, atRoot.events.Count);
     }
 
     [Fact]

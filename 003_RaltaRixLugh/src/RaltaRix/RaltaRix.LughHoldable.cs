@@ -126,8 +126,8 @@ namespace RaltaRix
         #region Behaviour
         public bool Handle(LughActiveEvent eventData)
         {
-            // Presses and releases alike are ignored while the interactable is locked.
-            if (this.interactable.interactionLock.locked)
+            // Presses are ignored while the interactable is locked; a release still ends the hold.
+            if (eventData.state && this.interactable.interactionLock.locked)
                 return false;
 
             // The button logic repeats the state every held frame; only a change starts or ends

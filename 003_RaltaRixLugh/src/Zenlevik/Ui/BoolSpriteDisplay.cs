@@ -18,12 +18,11 @@ namespace Zenlevik.Ui
         }
 
         /// <summary>
-        /// The change flag compares whether a sprite was present before with the new value; it does
-        /// not compare the two sprites.
+        /// The change flag tells whether the shown sprite was swapped.
         /// </summary>
         public bool Set(bool value)
         {
-            var changed = (display.sprite != null) != value;
+            var changed = display.sprite != (value ? trueSprite : falseSprite);
 
             display.sprite=value ? trueSprite : falseSprite;
 
