@@ -99,6 +99,17 @@ public class ShallowWaterTests : EngineTest
     }
 
     [Fact]
+    public void WithoutBlurTheEdgedHeightIsInjected()
+    {
+        var sim = Simulation(s => s.BlurShapeForRender = false);
+
+        EngineHost.Frame();
+
+        Assert.Equal("CopyTexture _Crest_Temporary0 -> " + sim._Height0.name, Buffer.commands.Last(c => c.name == "CopyTexture").text);
+        Assert.Contains(Buffer.commands, c => c.text == "CrestInjectShape._Crest_HeightSource = " + sim._Height0.name);
+    }
+
+    [Fact]
     public void AnOddMaskBlurKeepsItsLastPass()
     {
         var sim = Simulation(s => s.BlurMaskIterations = 3);

@@ -33,7 +33,7 @@ namespace RaltaRix.Lugh
 		public IReadOnlyList<IControl<bool>> toggles => _toggles;
 		
 		/// <summary>
-		/// Only meaningful in POOLED mode; Size always reads this prefab, whatever the source.
+		/// Only meaningful in POOLED mode, where Size reads this prefab.
 		/// </summary>
 		[Hidden("source==STATIC"), SerializeField] private IBoolControlProxy _prefab;
 		public IControl<bool> prefab => _prefab.value;
@@ -168,8 +168,9 @@ namespace RaltaRix.Lugh
 			ReleasePooledWidget(index);
 		}
 		
-		public Vector2 Size(int index) => 
-			((RectTransform) prefab.gameObject.transform).rect.size;
+		public Vector2 Size(int index) => source == Source.STATIC
+			? ((RectTransform) toggles[index].gameObject.transform).rect.size
+			: ((RectTransform) prefab.gameObject.transform).rect.size;
 
 		public int count => source switch {
 								Source.STATIC => toggles.Count,

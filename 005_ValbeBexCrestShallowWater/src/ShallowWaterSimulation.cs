@@ -1371,8 +1371,8 @@ namespace ValbeBex.Crest.ShallowWater
             properties = new PropertyWrapperCompute(buffer, _ComputeShader, kernel);
             target = ShaderIDs.s_ShapeTarget;
             properties.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
-            // The blurred output lives in _Height0, while the raw output lives in _Height1.
-            properties.SetTexture(ShaderIDs.s_HeightSource, _BlurShapeForRender ? _Height0 : _Height1);
+            // The edge or finalize pass leaves the height to render in _Height0, blurred or not.
+            properties.SetTexture(ShaderIDs.s_HeightSource, _Height0);
             return true;
         }
 
@@ -1417,7 +1417,7 @@ namespace ValbeBex.Crest.ShallowWater
                 properties = new PropertyWrapperCompute(buffer, _ComputeShader, kernel);
                 target = ShaderIDs.s_LevelTarget;
                 properties.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
-                properties.SetTexture(ShaderIDs.s_HeightSource, _BlurShapeForRender ? _Height0 : _Height1);
+                properties.SetTexture(ShaderIDs.s_HeightSource, _Height0);
                 return true;
             }
         }

@@ -136,6 +136,8 @@ public class WidgetSetTests : BindingTest
         set.Selection(selection);
         Assert.Equal(new[] { 0, 1 }, selection);
         Assert.Equal(new[] { "2:True", "selected 2", "0:True", "selected 0", "2:False", "1:True", "selected 1" }, changes);
+        ((RectTransform)toggles[1].transform).sizeDelta = new Vector2(50, 20);
+        Assert.Equal(new Vector2(50, 20), set.Size(1));
     }
 
     [Fact]
