@@ -284,21 +284,21 @@ namespace RaltaRix.Lugh
             where TEnter:struct
         {
             // Fills the trunk, exit and enter lists that the publishes below read from.
-            List<GameObject> trunkChain = new List<GameObject>(), exitChain = new List<GameObject>(), enterChain = new List<GameObject>();
-            BuildStateChains(from,to,trunkChain,exitChain,enterChain);
+            List<GameObject> trunk = new List<GameObject>(), exit = new List<GameObject>(), enter = new List<GameObject>();
+            BuildStateChains(from,to,trunk,exit,enter);
 
             // Both sides are always published, so the enter side still runs even when the exit
             // side was handled.
-            bool hitExit = LughEventDispatcher.Publish(exitChain,exitEvent);
-            var hitEnter = LughEventDispatcher.Publish(enterChain,enterEvent);
+            bool hitExit = LughEventDispatcher.Publish(exit,exitEvent);
+            var hitEnter = LughEventDispatcher.Publish(enter,enterEvent);
 
             // When only one side found a handler, the other event continues up through the shared
             // ancestors, so a common container still sees the matching half of the transition.
             if (!hitExit && hitEnter)
-                LughEventDispatcher.Publish(trunkChain,exitEvent);
+                LughEventDispatcher.Publish(trunk,exitEvent);
 
             if (hitExit && !hitEnter)
-                LughEventDispatcher.Publish(trunkChain,enterEvent);
+                LughEventDispatcher.Publish(trunk,enterEvent);
         }
     }
 }
