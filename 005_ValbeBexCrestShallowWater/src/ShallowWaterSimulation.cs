@@ -779,14 +779,12 @@ namespace ValbeBex.Crest.ShallowWater
 
         void InitializeSimulation(CommandBuffer buffer)
         {
-            var kernelIndex = _KernelInitialize;
-            var resources = _ComputeShader;
-            var wrapper = new PropertyWrapperCompute(buffer, resources, kernelIndex);
+            var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelInitialize);
             wrapper.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
             wrapper.SetTexture(ShaderIDs.s_HeightTarget, _Height1);
             wrapper.SetTexture(ShaderIDs.s_VelocityXTarget, _VelocityX);
             wrapper.SetTexture(ShaderIDs.s_VelocityYTarget, _VelocityY);
-            wrapper.Dispatch(((_Height1.width + 7) / 8), ((_Height1.height + 7) / 8), 1);
+            wrapper.Dispatch((_Height1.width + 7) / 8, (_Height1.height + 7) / 8, 1);
         }
 
         void Execute(WaterRenderer water, CommandBuffer buffer)
@@ -803,8 +801,7 @@ namespace ValbeBex.Crest.ShallowWater
             {
                 // Kernel 0 is used only to set shared shader parameters before the initialization
                 // dispatches.
-                var kernel = 0;
-                var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, kernel);
+                var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, 0);
                 wrapper.SetInteger(Crest.ShaderIDs.s_Resolution, _GroundHeight.width);
                 wrapper.SetVector(ShaderIDs.s_DomainOrigin, Origin);
                 wrapper.SetFloat(ShaderIDs.s_DomainWidth, _Width);
@@ -823,9 +820,7 @@ namespace ValbeBex.Crest.ShallowWater
                 _FirstUpdate = false;
             }
 
-            var kernelIndex = 0;
-            var resources = _ComputeShader;
-            var properties = new PropertyWrapperCompute(buffer, resources, kernelIndex);
+            var properties = new PropertyWrapperCompute(buffer, _ComputeShader, 0);
 
             var resolution = _GroundHeight.width;
             var texelSize = _Width / resolution;
@@ -877,14 +872,13 @@ namespace ValbeBex.Crest.ShallowWater
             _TimeToSimulate -= steps * _TimeStep;
 
             // Allocate temporary rts
-            RenderTargetIdentifier velocityXSource1 = ShaderIDs.s_Temporary0;
-            RenderTargetIdentifier velocityXTarget1 = ShaderIDs.s_Temporary1;
+            RenderTargetIdentifier temporary0 = ShaderIDs.s_Temporary0;
             buffer.GetTemporaryRT(ShaderIDs.s_Temporary0, _GroundHeight.descriptor);
             buffer.GetTemporaryRT(ShaderIDs.s_Temporary1, _GroundHeight.descriptor);
 
-            var velocityXSource = velocityXSource1;
+            var velocityXSource = temporary0;
             var velocityXTarget = new RenderTargetIdentifier(_VelocityX);
-            var velocityYSource = velocityXTarget1;
+            RenderTargetIdentifier velocityYSource = ShaderIDs.s_Temporary1;
             var velocityYTarget = new RenderTargetIdentifier(_VelocityY);
 
             for (var step = 0; step < steps; step++)
@@ -907,8 +901,7 @@ namespace ValbeBex.Crest.ShallowWater
                         (_Height0, _Height1) = (_Height1, _Height0);
                     }
 
-                    var kernel = _KernelAdvect;
-                    var wrapper = new PropertyWrapperCompute(buffer, resources, kernel);
+                    var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelAdvect);
                     wrapper.SetTexture(ShaderIDs.s_HeightSource, _Height0);
                     wrapper.SetTexture(ShaderIDs.s_HeightTarget, _Height1);
                     wrapper.SetTexture(ShaderIDs.s_VelocityXSource, velocityXSource);
@@ -917,7 +910,7 @@ namespace ValbeBex.Crest.ShallowWater
                     wrapper.SetTexture(ShaderIDs.s_VelocityYTarget, velocityYTarget);
                     // The z dimension selects which fields are advected. With 2, the heights are
                     // left alone, matching the skipped height swap above.
-                    wrapper.Dispatch(((_Height1.width + 7) / 8), ((_Height1.height + 7) / 8), _Debug._SkipAdvectHeights ? 2 : 3);
+                    wrapper.Dispatch((_Height1.width + 7) / 8, (_Height1.height + 7) / 8, _Debug._SkipAdvectHeights ? 2 : 3);
                 }
 
                 // Height update: d eta / dt + d u_j d_j eta = 0
@@ -925,8 +918,7 @@ namespace ValbeBex.Crest.ShallowWater
                 {
                     (_Height1, _Height0) = (_Height0, _Height1);
 
-                    var kernel = _KernelUpdateHeight;
-                    var wrapper = new PropertyWrapperCompute(buffer, resources, kernel);
+                    var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelUpdateHeight);
                     // Reads the velocities just written by advection, which now live in the target
                     // identifiers.
                     wrapper.SetTexture(ShaderIDs.s_VelocityXSource, velocityXTarget);
@@ -942,8 +934,7 @@ namespace ValbeBex.Crest.ShallowWater
                 {
                     (_Height0, _Height1) = (_Height1, _Height0);
 
-                    var kernel = _KernelHeightOvershootReduction;
-                    var wrapper = new PropertyWrapperCompute(buffer, resources, kernel);
+                    var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelHeightOvershootReduction);
                     wrapper.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
                     wrapper.SetTexture(ShaderIDs.s_HeightSource, _Height0);
                     wrapper.SetTexture(ShaderIDs.s_HeightTarget, _Height1);
@@ -953,8 +944,7 @@ namespace ValbeBex.Crest.ShallowWater
                 // Update velocity
                 if (!_Debug._SkipUpdateVelocities)
                 {
-                    var kernel = _KernelUpdateVelocity;
-                    var wrapper = new PropertyWrapperCompute(buffer, resources, kernel);
+                    var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelUpdateVelocity);
                     // Uses _Height1, the newest height after the update and overshoot passes, to
                     // drive the velocity update.
                     wrapper.SetTexture(ShaderIDs.s_HeightSource, _Height1);
@@ -970,7 +960,7 @@ namespace ValbeBex.Crest.ShallowWater
                 // When an odd number of swaps leaves the latest velocities in a temporary, they
                 // are copied back into the persistent textures before the temporaries are
                 // released. Injection and SetUniforms read only _VelocityX and _VelocityY.
-                if (velocityXTarget != (RenderTargetIdentifier)_VelocityX)
+                if (velocityXTarget != _VelocityX)
                 {
                     buffer.CopyTexture(velocityXTarget, 0, 0, _VelocityX, 0, 0);
                     buffer.CopyTexture(velocityYTarget, 0, 0, _VelocityY, 0, 0);
@@ -1001,16 +991,14 @@ namespace ValbeBex.Crest.ShallowWater
                 if (_BlurShapeForRender)
                 {
                     heightSource = _Height0;
-                    heightTarget = velocityXSource1;
+                    heightTarget = temporary0;
                 }
                 // Mask edge using ground height.
-                var kernelIndex2 = _KernelFinalizeHeight;
-                var resources2 = _ComputeShader;
-                var wrapper = new PropertyWrapperCompute(buffer, resources2, kernelIndex2);
+                var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelFinalizeHeight);
                 wrapper.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
                 wrapper.SetTexture(ShaderIDs.s_HeightSource, heightSource);
                 wrapper.SetTexture(ShaderIDs.s_HeightTarget, heightTarget);
-                wrapper.Dispatch(((_Height0.width + 7) / 8), ((_Height0.height + 7) / 8), 1);
+                wrapper.Dispatch((_Height0.width + 7) / 8, (_Height0.height + 7) / 8, 1);
                 if (_BlurShapeForRender)
                 {
                     buffer.CopyTexture(heightTarget, _Height0);
@@ -1026,9 +1014,7 @@ namespace ValbeBex.Crest.ShallowWater
 
         void BlurHeight(CommandBuffer buffer)
         {
-            var kernelIndex = _KernelBlurHeight;
-            var resources = _ComputeShader;
-            var wrapper = new PropertyWrapperCompute(buffer, resources, kernelIndex);
+            var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelBlurHeight);
             wrapper.SetTexture(ShaderIDs.s_HeightSource, _Height1);
             wrapper.SetTexture(ShaderIDs.s_HeightTarget, _Height0);
             wrapper.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
@@ -1044,13 +1030,11 @@ namespace ValbeBex.Crest.ShallowWater
 
             // Picks the blurred height in _Height0 when blurring ran, otherwise the raw simulation
             // height in _Height1. Either way the edge result ends up in _Height0.
-            RenderTargetIdentifier sourceKeyword = blurred ? _Height0 : _Height1;
-            RenderTargetIdentifier sourceRT = sourceKeyword;
-            RenderTargetIdentifier targetRT = ShaderIDs.s_Temporary0;
+            RenderTargetIdentifier sourceRT = blurred ? _Height0 : _Height1;
+            RenderTargetIdentifier targetRT = temporary0;
 
             // Mask edge using ground height.
-            var maskEdgeKernel = _KernelMaskEdge;
-            var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, maskEdgeKernel);
+            var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelMaskEdge);
             wrapper.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
             wrapper.SetTexture(ShaderIDs.s_HeightSource, sourceRT);
             wrapper.SetTexture(ShaderIDs.s_HeightTarget, targetRT);
@@ -1058,8 +1042,7 @@ namespace ValbeBex.Crest.ShallowWater
 
             // After the first mask pass, the expansion ping-pongs between _Height0 and the
             // temporary.
-            sourceKeyword = _Height0;
-            sourceRT = sourceKeyword;
+            sourceRT = _Height0;
             wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelExpandEdge);
             wrapper.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
 
@@ -1081,8 +1064,7 @@ namespace ValbeBex.Crest.ShallowWater
 
         void PopulateGroundHeight(CommandBuffer buffer)
         {
-            var initializeKernel = _KernelInitializeGroundHeight;
-            var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, initializeKernel);
+            var wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelInitializeGroundHeight);
             wrapper.SetTexture(ShaderIDs.s_GroundHeightTarget, _GroundHeight);
             wrapper.SetTexture(ShaderIDs.s_MaskTarget, _Mask);
             wrapper.SetFloat(ShaderIDs.s_ShallowMinimumDepth, _BlendDepthRange.x);
@@ -1108,8 +1090,7 @@ namespace ValbeBex.Crest.ShallowWater
                 RenderTargetIdentifier source = _Mask;
                 RenderTargetIdentifier target = temporary0;
 
-                var blurKernel = _KernelBlur;
-                wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, blurKernel);
+                wrapper = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelBlur);
 
                 for (var i = 0; i < _BlurMaskIterations; i++)
                 {
@@ -1173,14 +1154,14 @@ namespace ValbeBex.Crest.ShallowWater
 
         sealed class Input : ILodInput, AnimatedWavesLod.IShapeUpdatable
         {
-            readonly ShallowWaterSimulation _Input;
+            readonly ShallowWaterSimulation _Simulation;
 
-            public Input(ShallowWaterSimulation input)
+            public Input(ShallowWaterSimulation simulation)
             {
-                _Input = input;
+                _Simulation = simulation;
             }
 
-            public bool Enabled => _Input.Enabled;
+            public bool Enabled => _Simulation.Enabled;
             public bool IsCompute => true;
             /// <summary>
             /// The queue position places this input after lower queue values. The pass value is
@@ -1190,17 +1171,17 @@ namespace ValbeBex.Crest.ShallowWater
             public int Pass => 1;
             public float Filter(WaterRenderer water, int slice) => 1f;
 
-            public Rect Rect => _Input.Rect;
-            public MonoBehaviour Component => _Input;
+            public Rect Rect => _Simulation.Rect;
+            public MonoBehaviour Component => _Simulation;
 
             public void UpdateShape(WaterRenderer water, CommandBuffer buffer)
             {
-                _Input.UpdateShape(water, buffer);
+                _Simulation.UpdateShape(water, buffer);
             }
 
             public void Draw(Lod lod, CommandBuffer buffer, RenderTexture target, int pass = -1, float weight = 1f, int slice = -1)
             {
-                _Input.Draw(lod, buffer, target, pass, weight, slice);
+                _Simulation.Draw(lod, buffer, target, pass, weight, slice);
             }
         }
 
@@ -1367,8 +1348,7 @@ namespace ValbeBex.Crest.ShallowWater
                 return false;
             }
 
-            var kernel = _KernelInjectShape;
-            properties = new PropertyWrapperCompute(buffer, _ComputeShader, kernel);
+            properties = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelInjectShape);
             target = ShaderIDs.s_ShapeTarget;
             properties.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
             // The edge or finalize pass leaves the height to render in _Height0, blurred or not.
@@ -1413,8 +1393,7 @@ namespace ValbeBex.Crest.ShallowWater
             }
             else
             {
-                var kernel = _KernelInjectLevel;
-                properties = new PropertyWrapperCompute(buffer, _ComputeShader, kernel);
+                properties = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelInjectLevel);
                 target = ShaderIDs.s_LevelTarget;
                 properties.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
                 properties.SetTexture(ShaderIDs.s_HeightSource, _Height0);
@@ -1446,8 +1425,7 @@ namespace ValbeBex.Crest.ShallowWater
             }
             else
             {
-                var kernel = _KernelInjectFlow;
-                properties = new PropertyWrapperCompute(buffer, _ComputeShader, kernel);
+                properties = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelInjectFlow);
                 target = ShaderIDs.s_FlowTarget;
                 properties.SetTexture(ShaderIDs.s_VelocityXSource, _VelocityX);
                 properties.SetTexture(ShaderIDs.s_VelocityYSource, _VelocityY);
@@ -1480,8 +1458,7 @@ namespace ValbeBex.Crest.ShallowWater
             }
             else
             {
-                var kernel = _KernelInjectFoam;
-                properties = new PropertyWrapperCompute(buffer, _ComputeShader, kernel);
+                properties = new PropertyWrapperCompute(buffer, _ComputeShader, _KernelInjectFoam);
                 target = ShaderIDs.s_FoamTarget;
                 properties.SetTexture(ShaderIDs.s_GroundHeightSource, _GroundHeight);
                 properties.SetTexture(ShaderIDs.s_HeightSource, _Height1);
