@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RaltaRix.External.MagicaCloth2;
 using UnityEngine;
 
 namespace RaltaRix.External.MagicaCloth2
