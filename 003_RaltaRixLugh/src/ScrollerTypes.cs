@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using RaltaRix.Lugh;
 
 namespace RaltaRix.Lugh
 {
