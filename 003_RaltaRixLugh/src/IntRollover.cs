@@ -4,7 +4,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
-using RaltaRix.Lugh;
 using RaltaRix.Internal;
 
 namespace RaltaRix.Lugh

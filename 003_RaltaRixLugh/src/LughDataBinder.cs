@@ -257,15 +257,15 @@ namespace RaltaRix.Lugh
       int count = 0;
       if (filter.IsSet(DataLinks.BINDING))
       {
-        count += bindings.TryGetValue(target.id, out var list1) ? list1.Count : 0;
+        count += bindings.TryGetValue(target.id, out var links) ? links.Count : 0;
       }
       if (filter.IsSet(DataLinks.MIRROR))
       {
-        count += mirrors.TryGetValue(target.id, out var list2) ? list2.Count : 0;
+        count += mirrors.TryGetValue(target.id, out var links) ? links.Count : 0;
       }
       if (filter.IsSet(DataLinks.CALLBACK))
       {
-        count += callbacks.TryGetValue(target.id, out var list3) ? list3.Count : 0;
+        count += callbacks.TryGetValue(target.id, out var links) ? links.Count : 0;
       }
 
       return count;

@@ -1,5 +1,4 @@
 using System;
-using RaltaRix.Lugh;
 
 namespace RaltaRix.Lugh
 {

@@ -1,4 +1,3 @@
-using RaltaRix.Lugh;
 using UnityEngine;
 
 namespace RaltaRix.Lugh
