@@ -1,7 +1,6 @@
 using Unity.Mathematics;
 using System.Collections.Generic;
 using static Unity.Mathematics.math;
-using RaltaRix;
 
 namespace RaltaRix
 {
