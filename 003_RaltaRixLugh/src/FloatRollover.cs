@@ -79,12 +79,17 @@ namespace RaltaRix.Lugh
 
             control.interactableSelf = state;
 
+            LockSubControls(!state);
+        }
+
+        void LockSubControls(bool locked)
+        {
             foreach (var sub in this.subControls)
             {
                 var newHandle = sub.interactionLock.Reacquire(handles.ForceGet(sub));
 
                 handles[sub] = newHandle;
-                newHandle.active = !state;
+                newHandle.active = locked;
             }
         }
         #endregion
@@ -110,13 +115,7 @@ namespace RaltaRix.Lugh
             }
 
             // Locks are reapplied on enable because OnDisable released them all.
-            foreach (var sub in this.subControls)
-            {
-                var newHandle = sub.interactionLock.Reacquire(handles.ForceGet(sub));
-
-                handles[sub] = newHandle;
-                newHandle.active = !interactable;
-            }
+            LockSubControls(!interactable);
         }
 
         private void BindUpdate(EndPoint endPoint)

@@ -70,12 +70,17 @@ namespace RaltaRix.Lugh
 
             this._interactable = state;
 
+            LockSubControls(!state);
+        }
+
+        void LockSubControls(bool locked)
+        {
             foreach (var sub in this.subControls)
             {
                 var newHandle = sub.interactionLock.Reacquire(handles.ForceGet(sub));
 
                 handles[sub] = newHandle;
-                newHandle.active = !state;
+                newHandle.active = locked;
             }
         }
         #endregion
@@ -99,13 +104,7 @@ namespace RaltaRix.Lugh
             }
 
             // Locks are reapplied on enable because OnDisable released them all.
-            foreach (var sub in this.subControls)
-            {
-                var newHandle = sub.interactionLock.Reacquire(handles.ForceGet(sub));
-
-                handles[sub] = newHandle;
-                newHandle.active = !interactable;
-            }
+            LockSubControls(!interactable);
         }
 
         private void BindUpdate(EndPoint endPoint)
