@@ -67,9 +67,10 @@ namespace RaltaRix.Lugh {
             // The panel underneath loses input while another sits above it. One still opening is
             // first snapped open, so the end of its open cannot give it input back.
             if(windowStack.Count > 0) {
-                if(windowStack.Peek().instance.state == LughPanel.State.OPENING)
-                    windowStack.Peek().instance.Open(true);
-                windowStack.Peek().instance.interactable = false;
+                var below = windowStack.Peek().instance;
+                if(below.state == LughPanel.State.OPENING)
+                    below.Open(true);
+                below.interactable = false;
             }
 
             windowStack.Push((newInstance, panel));

@@ -22,9 +22,10 @@ namespace Zenlevik.Ui
         /// </summary>
         public bool Set(bool value)
         {
-            var changed = display.sprite != (value ? trueSprite : falseSprite);
+            var sprite = value ? trueSprite : falseSprite;
+            var changed = display.sprite != sprite;
 
-            display.sprite=value ? trueSprite : falseSprite;
+            display.sprite=sprite;
 
             return changed;
         }
